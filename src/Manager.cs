@@ -455,7 +455,7 @@ namespace VELNELIA.VALDEZO
         /// </summary>
         public static void Unload()
         {
-            Application.Quit();
+            UCoroutine.Start(Internal_Unload());
         }
 
         /// <summary>

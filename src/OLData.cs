@@ -37,7 +37,7 @@ namespace VELNELIA.VALDEZO
 			if (csd.active == 1)
 			{
 				UControls ctrls = null;
-				if (Manager.activeFloor == ActiveFloor.Main)
+				if (Manager.activeFloor == RoomFloor.None)
 				{
 					ctrls = Manager.main.controls;
 				}

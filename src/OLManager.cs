@@ -97,7 +97,7 @@ namespace VELNELIA.VALDEZO
                 {
                     yield return new WaitForEndOfFrame();
                 }
-                else if (Manager.activeFloor != ActiveFloor.First)
+                else if (Manager.activeFloor != RoomFloor.None)
                 {
                     if (Input.anyKey)
                     {

@@ -256,7 +256,7 @@ namespace VELNELIA.VALDEZO
         {
             // Nothing is set up in the offline start mode, so no end-load or close handlers are
             // registered either.
-            if (Manager.startMode == StartMode.WithOutRemote)
+            if (Manager.startMode != StartMode.Remote)
                 yield break;
             Loom.Init();
             // Check_Ready is hooked only here, after remote mode is confirmed, and runs when

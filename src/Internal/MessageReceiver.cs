@@ -17,6 +17,10 @@ namespace VELNELIA.VALDEZO.Internal {
 			UDebug.LogFormat("MessageReceiver:{0}({1})", "Load", info);
 			Manager.Load(info);
 		}
+		private void LoadOfRoomType(string info) {
+			UDebug.LogFormat("MessageReceiver:{0}({1})", "LoadOfRoomType", info);
+			Manager.LoadOfRoomType(info);
+		}
 		private void Unload() {
 			UDebug.LogFormat("MessageReceiver:{0}", "Unload");
 			Manager.Unload();

@@ -21,6 +21,13 @@ namespace VELNELIA.VALDEZO.Live
             return instance;
         }
 
+        //在Unity主线程上以收到数据的副本调用
+        static void DoOnUnityThread(Action<byte[]> action, byte[] bytes)
+        {
+            var copy = (byte[])bytes.Clone();
+            Loom.RunOnUnity(() => action(copy));
+        }
+
         private Socket mSocket;                 //对象持有的Socket
 
         private string printHead = "信息->";    //调试消息：头部统一信息
@@ -153,8 +160,7 @@ namespace VELNELIA.VALDEZO.Live
                 if (useCrossCall)
                 {
                     //创建内部方法的回调物体
-                    GameObject go = new GameObject("CrossCall");
-                    go.AddComponent<HCrossCall>();
+                    Loom.Init();
                 }
             }
         }
@@ -461,7 +467,7 @@ namespace VELNELIA.VALDEZO.Live
                     {
                         if (receiveUnity != null)
                         {
-                            HCrossCall.DoOnUnityThread(receiveUnity, this.receBytes);
+                            DoOnUnityThread(receiveUnity, this.receBytes);
                         }
 
                     }
@@ -487,7 +493,7 @@ namespace VELNELIA.VALDEZO.Live
                     }
                     if (len == 36 && useCrossCall)
                     {
-                        HCrossCall.DoOnUnityThread(receiveUnity, this.receBytes);
+                        DoOnUnityThread(receiveUnity, this.receBytes);
                     }
                 }
                 else
@@ -502,7 +508,7 @@ namespace VELNELIA.VALDEZO.Live
                         {
                             if (receiveUnity != null)
                             {
-                                HCrossCall.DoOnUnityThread(receiveUnity, this.receBytes);
+                                DoOnUnityThread(receiveUnity, this.receBytes);
                             }
                         }
 

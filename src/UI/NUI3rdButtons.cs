@@ -7,11 +7,9 @@
  * stops the previous poll first.
  */
 using System.Collections;
-using VELNELIA.VALDEZO.Video;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using VALDEZO360;
 
 namespace VELNELIA.VALDEZO.UI
 {

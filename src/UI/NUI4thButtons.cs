@@ -4,7 +4,6 @@
  * panel takes input only once the room's walk view has finished playing. In Update, a touch while
  * no UI object is selected turns the unactive toggle on.
  */
-using VALDEZO360;
 using System;
 using System.Collections;
 using System.Collections.Generic;

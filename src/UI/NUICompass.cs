@@ -37,7 +37,7 @@ namespace VELNELIA.VALDEZO.UI
             {
                 UControls ctrls = null;
                 // Outside the main floor the active room's controls drive the compass.
-                if (Manager.activeFloor == Enumerators.Floor.Main)
+                if (Manager.activeFloor == RoomFloor.None)
                 {
                     ctrls = Manager.main.controls;
                 }

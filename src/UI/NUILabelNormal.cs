@@ -43,7 +43,7 @@ namespace VELNELIA.VALDEZO.UI
             /// </summary>
             public void UpdateImageWidth()
             {
-                if (label.style == Label.Style.Default)
+                if (label.style == Label.Style.Normal)
                     background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, text.preferredWidth + 20);
                 else
                     background.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, text.preferredWidth + 30);

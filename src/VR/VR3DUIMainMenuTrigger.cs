@@ -1,5 +1,4 @@
 using UnityEngine;
-using VELNELIA.VALDEZO.Net.Data;
 
 namespace VELNELIA.VALDEZO.VR
 {

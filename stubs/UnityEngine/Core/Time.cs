@@ -1,0 +1,16 @@
+// Stand-in for the Unity engine: Time, advanced by EngineLoop.Step.
+namespace UnityEngine
+{
+    public static partial class Time
+    {
+        internal static double s_Time, s_SinceLevelLoad;
+        public static float time { get { return (float)s_Time; } }
+        public static float deltaTime { get; private set; }
+        public static float timeSinceLevelLoad { get { return (float)s_SinceLevelLoad; } }
+        public static float realtimeSinceStartup { get { return (float)EngineLoop.RealTime; } }
+        public static int frameCount { get; private set; }
+
+        internal static void Advance(double dt) { frameCount++; deltaTime = (float)dt; s_Time += dt; s_SinceLevelLoad += dt; }
+        internal static void Reset() { frameCount = 0; deltaTime = 0; s_Time = 0; s_SinceLevelLoad = 0; }
+    }
+}

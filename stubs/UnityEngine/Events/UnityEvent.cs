@@ -1,0 +1,36 @@
+// Stand-in for the Unity engine: UnityEvent and UnityAction with runtime listeners (not copied by Instantiate).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public abstract partial class UnityEventBase
+    {
+        readonly List<Delegate> m_Calls = new List<Delegate>();
+
+        protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
+        protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(d => d.Equals(call)); }
+        protected Delegate[] PrepareInvoke() { return m_Calls.ToArray(); }
+        public void RemoveAllListeners() { m_Calls.Clear(); }
+    }
+
+    [Serializable]
+    public partial class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) { AddCall(call); }
+        public void RemoveListener(UnityAction call) { RemoveCall(call); }
+        public void Invoke() { foreach (UnityAction a in PrepareInvoke()) a(); }
+    }
+
+    [Serializable]
+    public partial class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) { AddCall(call); }
+        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in PrepareInvoke()) a(arg0); }
+    }
+}
