@@ -18,6 +18,12 @@ namespace Tests
         public readonly Example.Activity activity = new Example.Activity(null);
         bool m_Loaded;
 
+        static Session()
+        {
+            // Each test run keeps its cache and options in a folder of its own.
+            Environment.SetEnvironmentVariable("VALDEZO_DATA_PATH", Path.Combine(Path.GetTempPath(), "valdezo-tests-" + Guid.NewGuid().ToString("N")));
+        }
+
         public Session()
         {
             EngineLoop.Reset();
@@ -66,12 +72,12 @@ namespace Tests
 
         public static string RepoRoot
         {
-            get
-            {
-                var dir = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, ".ci", "run"))) dir = Path.GetDirectoryName(dir);
-                return dir;
-            }
+            get { return Path.GetDirectoryName(Path.GetDirectoryName(ThisFile())); }
+        }
+
+        static string ThisFile([System.Runtime.CompilerServices.CallerFilePath] string path = null)
+        {
+            return path;
         }
 
         public DataServer(int port = 0)
