@@ -27,10 +27,10 @@ namespace VELNELIA.VALDEZO
 
         static string EncryptString(string str)
         {
-            // String.GetHashCode is not guaranteed stable across runtimes or platforms, so cached
-            // names can change and earlier entries stop being found. The project ID is appended so
-            // the same name hashes differently per project.
-            return (str + m_ProjectID).GetHashCode().ToString();
+            // The MD5 of the UTF-8 text, in hex, is the same in every run, so cached names are found
+            // again after a restart. The project ID is appended so the same name hashes differently
+            // per project.
+            return System.Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(str + m_ProjectID)));
         }
 
         public static IEnumerator Init(string projectID)

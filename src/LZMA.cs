@@ -22,9 +22,7 @@ namespace VELNELIA.VALDEZO {
 
             encoder.Code(inStream, outStream, inStream.Length, -1, null);
 
-            // GetBuffer returns the whole backing array, which can be longer than what was
-            // written, so extra zero bytes may follow the data.
-            byte[] bytes = outStream.GetBuffer();
+            byte[] bytes = outStream.ToArray();
 
             outStream.Flush();
             outStream.Close();

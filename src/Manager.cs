@@ -569,7 +569,8 @@ namespace VELNELIA.VALDEZO
                         // While the host dialog is open, the state stays Wait and this loop yields
                         // one frame per pass until the host reports a choice.
                         case DialogState.Wait: yield return new WaitForEndOfFrame(); continue;
-                        case DialogState.Cancel: break;
+                        // Cancel, or an Unload that cleared the dialog (None), ends the load here.
+                        case DialogState.None: case DialogState.Cancel: yield break;
                         // OK stops the stalled download coroutine, switches NetDataManager to
                         // offline and jumps back to retry, so Init, beginLoadEvent and Load all
                         // run again in that order.
@@ -702,7 +703,8 @@ namespace VELNELIA.VALDEZO
                     switch (dialogState)
                     {
                         case DialogState.Wait: yield return new WaitForEndOfFrame(); continue;
-                        case DialogState.Cancel: break;
+                        // Cancel, or an Unload that cleared the dialog (None), ends the load here.
+                        case DialogState.None: case DialogState.Cancel: yield break;
                         // OK stops the stalled download coroutine, switches NetDataManager to
                         // offline and jumps back to retry, so Init, beginLoadEvent and Load all
                         // run again in that order.
@@ -765,6 +767,7 @@ namespace VELNELIA.VALDEZO
             activeRoomNumber = string.Empty;
             activeBuildName = string.Empty;
             activeFloor = RoomFloor.None;
+            m_DisplayMode = DisplayMode.Normal;
             startLoadEvent = null;
             closeRemoteEvent = null;
             beginLoadEvent = null;

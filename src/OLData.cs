@@ -29,12 +29,12 @@ namespace VELNELIA.VALDEZO
 		{
 			if (PictureViewer.current != null)
 			{
-				PictureViewer.current.horizontalNormalizedPosition = pvd.horizontal * 0.001f;
-				PictureViewer.current.verticalNormalizedPosition = pvd.vertical * 0.001f;
-				PictureViewer.current.scale = pvd.scale * 0.001f;
+				PictureViewer.current.horizontalNormalizedPosition = target.pvd.horizontal * 0.001f;
+				PictureViewer.current.verticalNormalizedPosition = target.pvd.vertical * 0.001f;
+				PictureViewer.current.scale = target.pvd.scale * 0.001f;
 			}
 
-			if (csd.active == 1)
+			if (target.csd.active == 1)
 			{
 				UControls ctrls = null;
 				if (Manager.activeFloor == RoomFloor.None)
@@ -45,11 +45,11 @@ namespace VELNELIA.VALDEZO
 				{
 					ctrls = Manager.activeRoom.controls;
 				}
-				ctrls.data.angleHA = csd.angleH;
-				ctrls.data.angleVA = csd.angleV;
-				ctrls.data.distance = csd.distance;
+				ctrls.data.angleHA = target.csd.angleH;
+				ctrls.data.angleVA = target.csd.angleV;
+				ctrls.data.distance = target.csd.distance;
 
-				ctrls.transform.position = Vector3.SmoothDamp (ctrls.transform.position, csd.targetPos, ref velocityV3, 0.1f);
+				ctrls.transform.position = Vector3.SmoothDamp (ctrls.transform.position, target.csd.targetPos, ref velocityV3, 0.1f);
 
 
 			}

@@ -205,10 +205,10 @@ namespace VELNELIA.VALDEZO {
 		void Control() {
 			switch (m_Data.mode) {
 				case UControlMode.OverLook:
-					m_CtrlTgt.Control(transform, data);
 					m_CtrlHA.Control(data);
 					m_CtrlVA.Control(data);
 					m_CtrlDis.Control(data);
+					m_CtrlTgt.Control(transform, data);
 					break;
 				case UControlMode.Walk:
 					m_CtrlVA.Control(data);
@@ -221,7 +221,7 @@ namespace VELNELIA.VALDEZO {
 		void Updates() {
 			switch (m_Data.mode) {
 				case UControlMode.OverLook:
-					m_CtrlTgt.Updates(transform, data);
+					m_CtrlTgt.Updates(transform, m_Data);
 					m_CtrlHA.Updates(transform, data);
 					m_CtrlVA.Updates(m_CamTrans, data);
 					m_CtrlDis.Updates(m_CamTrans, data);

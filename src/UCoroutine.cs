@@ -39,7 +39,7 @@ namespace VELNELIA.VALDEZO {
         /// 停止所有协同操作
         /// </summary>
         public static void StopAll() {
-            m_CorList.ForEach(cor=>Stop(cor));
+            new List<Coroutine>(m_CorList).ForEach(cor=>Stop(cor));
             m_CorList.Clear();
             UCoroutineScript.instance.StopAllCoroutines();
         }
@@ -71,10 +71,9 @@ namespace VELNELIA.VALDEZO {
         /// 将该协同操作优先执行
         /// </summary>
         public void Priority(CoroutineCallback routine) {
-            // A routine already queued moves to the front; at index 0 it is not removed first, so
-            // it is inserted again and appears twice.
+            // A routine already queued moves to the front, so it stays in the queue once.
             var index = m_List.IndexOf(routine);
-            if (index != -1 && index != 0) {
+            if (index != -1) {
                 m_List.RemoveAt(index);
             }
             m_List.Insert(0, routine);

@@ -258,6 +258,8 @@ namespace VELNELIA.VALDEZO
                 m_WWW = new WWW(m_URL, m_PostData, m_Headers);
                 goto Retry;
             }
+            // A retry that succeeded clears the error of the attempts before it.
+            m_Error = string.Empty;
 
             // Only the first 11 bytes are checked for "operFlag", so the server-status check
             // applies only to responses that start with that field.

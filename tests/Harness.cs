@@ -50,12 +50,16 @@ namespace Tests
 
         public void Dispose()
         {
-            // A load leaves the Manager's session live; the program's own unload ends it so the next test can load.
+            // A load leaves the Manager's session live, and after an Unload the next Load waits for a Reset
+            // (Unload drops the start scene's Settings and Prefabs): the program's own Reset ends it.
             if (m_Loaded)
             {
-                Host.Send("MessageReceiver Unload");
-                WaitFor("unityUnloadDone", 10);
+                Host.Send("MessageReceiver Reset");
+                WaitFor("unityReady", 10);
             }
+            // Unload clears the Manager's events that this session's scenes subscribed.
+            Host.Send("MessageReceiver Unload");
+            WaitFor("unityUnloadDone", 10);
             EngineLoop.Reset();
         }
     }

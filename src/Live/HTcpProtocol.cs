@@ -436,14 +436,14 @@ namespace VELNELIA.VALDEZO.Live
             }
             Socket eSocket = result.AsyncState as Socket;
             int len = 0;
+            if (eSocket != this.mSocket)
+            {
+                //被抛弃的Socket对象，之间异步返回值
+                return;
+            }
             try
             {
                 len = eSocket.EndReceive(result);
-                if (eSocket != this.mSocket)
-                {
-                    //被抛弃的Socket对象，之间异步返回值
-                    return;
-                }
             }
             catch (Exception ex)
             {
@@ -476,7 +476,7 @@ namespace VELNELIA.VALDEZO.Live
                         lock (receQueueData)
                         {
                             //压入队列
-                            receQueueData.Enqueue(receBytes);
+                            receQueueData.Enqueue((byte[])receBytes.Clone());
                         }
                         reFlag++;
                         if (reFlag > 10)

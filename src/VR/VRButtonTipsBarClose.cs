@@ -10,6 +10,7 @@ namespace VELNELIA.VALDEZO.VR
         public override void OnGazeTimeout()
         {
             base.OnGazeTimeout();
+            vrManager.vr2DUIRoot.vr3DUITipsBar.Hide();
             vrManager.WelcomeToVRMode();
         }
     }

@@ -96,7 +96,8 @@ namespace UnityEngine.SceneManagement
                 go.AddComponent(type);
                 roots.Add(go);
             }
-            foreach (var go in roots) Fill(go, new List<GameObject> { go });
+            // A root's field of another root's type refers to that root, as the scene's one object.
+            foreach (var go in roots) { var chain = roots.FindAll(r => r != go); chain.Add(go); Fill(go, chain); }
             foreach (var go in roots) go.SetActive(true);
         }
 
@@ -111,16 +112,19 @@ namespace UnityEngine.SceneManagement
                     {
                         if (!Cloner.IsSerialized(f)) continue;
                         var ft = f.FieldType;
-                        if (typeof(Object).IsAssignableFrom(ft))
-                        {
-                            if ((object)f.GetValue(c) != null) continue;
-                            if (ft == typeof(GameObject)) f.SetValue(c, NewChild(go, f.Name));
-                            else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters)
-                                f.SetValue(c, Placeholder(go, ft, chain));
-                        }
-                        else f.SetValue(c, Blank(f.GetValue(c), ft, 0));
+                        f.SetValue(c, typeof(Object).IsAssignableFrom(ft) ? Reference(f, f.GetValue(c), go, chain) : Blank(f.GetValue(c), ft, 0, go, chain));
                     }
             }
+        }
+
+        // A null reference field (of a component, or of a serializable class inside one) gets a placeholder.
+        static object Reference(FieldInfo f, object value, GameObject go, List<GameObject> chain)
+        {
+            var ft = f.FieldType;
+            if (value != null) return value;
+            if (ft == typeof(GameObject)) return NewChild(go, f.Name);
+            if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && !ft.ContainsGenericParameters) return Placeholder(go, ft, chain);
+            return value;
         }
 
         static GameObject NewChild(GameObject parent, string name)
@@ -144,7 +148,7 @@ namespace UnityEngine.SceneManagement
             return comp;
         }
 
-        static object Blank(object value, Type type, int depth)
+        static object Blank(object value, Type type, int depth, GameObject go, List<GameObject> chain)
         {
             if (depth > 7) return value;
             if (type == typeof(string)) return value ?? "";
@@ -164,8 +168,8 @@ namespace UnityEngine.SceneManagement
             if (engine) return value;
             for (var t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Cloner.IsSerialized(f) && !typeof(Object).IsAssignableFrom(f.FieldType) && !f.FieldType.IsValueType)
-                        f.SetValue(value, Blank(f.GetValue(value), f.FieldType, depth + 1));
+                    if (Cloner.IsSerialized(f) && !f.FieldType.IsValueType)
+                        f.SetValue(value, typeof(Object).IsAssignableFrom(f.FieldType) ? Reference(f, f.GetValue(value), go, chain) : Blank(f.GetValue(value), f.FieldType, depth + 1, go, chain));
             return value;
         }
     }

@@ -1,0 +1,420 @@
+// The live two-person presentation: the relay stand-in, OLNectwork's handshake, OLManager's snapshots
+// and close, SocketClient's framing and HTcpProtocol against a peer on this machine.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using VELNELIA.VALDEZO;
+using VELNELIA.VALDEZO.Live;
+using Xunit;
+
+namespace Tests
+{
+    public class LiveTests
+    {
+        const string Room = "0000002001";
+
+        // The relay stand-in as a process on a free port.
+        sealed class Relay : IDisposable
+        {
+            public readonly int port = DataServer.FreePort();
+            readonly Process m_Process;
+
+            public Relay()
+            {
+                m_Process = Start(Path.Combine(AppContext.BaseDirectory, "RelayServer.dll") + " " + port, null);
+                Assert.Equal("listening " + port, m_Process.StandardOutput.ReadLine());
+            }
+
+            public void Dispose() { Stop(m_Process); }
+        }
+
+        // A second host: the example as a process, fed lines on standard input.
+        sealed class HostProcess : IDisposable
+        {
+            readonly Process m_Process;
+            readonly BlockingCollection<string> m_Calls = new BlockingCollection<string>();
+
+            public HostProcess(params string[] lines)
+            {
+                m_Process = Start(Path.Combine(AppContext.BaseDirectory, "Example.dll"), Path.Combine(Path.GetTempPath(), "valdezo-tests-" + Guid.NewGuid().ToString("N")));
+                m_Process.OutputDataReceived += (s, e) => { if (e.Data != null) m_Calls.Add(e.Data); };
+                m_Process.BeginOutputReadLine();
+                foreach (var l in lines) Line(l);
+            }
+
+            public void Line(string line) { m_Process.StandardInput.WriteLine(line); m_Process.StandardInput.Flush(); }
+
+            public bool WaitFor(string call, double seconds)
+            {
+                // The in-process host keeps running frames meanwhile, so the other party keeps working.
+                string got = null;
+                return EngineLoop.RunUntil(() => { while (got != call && m_Calls.TryTake(out got)) { } return got == call; }, seconds);
+            }
+
+            public void Dispose() { Stop(m_Process); }
+        }
+
+        // A raw party: a TCP client speaking the relay's framing.
+        sealed class Raw : IDisposable
+        {
+            readonly TcpClient m_Client = new TcpClient();
+            readonly Stream m_Stream;
+
+            public Raw(int port)
+            {
+                m_Client.Connect(IPAddress.Loopback, port);
+                m_Stream = m_Client.GetStream();
+            }
+
+            public void Send(string body) { Send(Encoding.UTF8.GetBytes(body)); }
+
+            public void Send(byte[] body)
+            {
+                var frame = Encoding.UTF8.GetBytes(body.Length.ToString().PadLeft(6, '0')).Concat(body).ToArray();
+                m_Stream.Write(frame, 0, frame.Length);
+            }
+
+            // The next frame's body, running the in-process host's frames while it waits.
+            public byte[] Read(double seconds = 20)
+            {
+                var task = System.Threading.Tasks.Task.Run(() => { var h = ReadAll(m_Stream, 6); return ReadAll(m_Stream, int.Parse(Encoding.UTF8.GetString(h))); });
+                Assert.True(EngineLoop.RunUntil(() => task.IsCompleted, seconds), "no frame");
+                return task.Result;
+            }
+
+            public string ReadText(double seconds = 20) { return Encoding.UTF8.GetString(Read(seconds)); }
+
+            public void Dispose() { m_Client.Close(); }
+        }
+
+        static Process Start(string args, string dataPath)
+        {
+            var psi = new ProcessStartInfo("dotnet", args) { RedirectStandardOutput = true, RedirectStandardInput = true, RedirectStandardError = true, UseShellExecute = false };
+            if (dataPath != null) psi.Environment["VALDEZO_DATA_PATH"] = dataPath;
+            var p = Process.Start(psi);
+            p.ErrorDataReceived += (s, e) => { };
+            p.BeginErrorReadLine();
+            return p;
+        }
+
+        static void Stop(Process p)
+        {
+            try { p.Kill(); p.WaitForExit(5000); } catch { }
+        }
+
+        static byte[] ReadAll(Stream s, int n)
+        {
+            var b = new byte[n];
+            for (int pos = 0; pos < n;)
+            {
+                int r = s.Read(b, pos, n - pos);
+                if (r <= 0) throw new EndOfStreamException();
+                pos += r;
+            }
+            return b;
+        }
+
+        // A session whose Loom runs: the engine stand-in's reset between tests destroys the program's
+        // Loom, whose Init then does nothing, so each test places one in the scene as its Awake allows.
+        static Session LiveSession()
+        {
+            var s = new Session();
+            new GameObject("Loom").AddComponent<Loom>();
+            return s;
+        }
+
+        static string Load(DataServer ds, int relayPort, string userID, string userType, string remoteUserID)
+        {
+            return ds.LoadLine("1001", ",\"isRemote\":\"1\",\"remoteServer\":\"127.0.0.1," + relayPort + "\",\"remoteUserID\":\"" + remoteUserID + "\"")
+                .Replace("\"userID\":\"2001\",\"userType\":\"2\"", "\"userID\":\"" + userID + "\",\"userType\":\"" + userType + "\"");
+        }
+
+        static string Body(string user, string type, string payload) { return "1004" + Room + user + type + payload; }
+
+        [Fact]
+        public void ConsultantAndViewerHandshakeThroughTheRelayAndTheViewerFollows()
+        {
+            using (var ds = new DataServer())
+            using (var relay = new Relay())
+            using (var consultant = new HostProcess())
+            using (var s = LiveSession())
+            {
+                consultant.Line("wait unityReady");
+                consultant.Line(Load(ds, relay.port, "2001", "0", "3001"));
+                consultant.Line("wait unityLoadDone");
+                consultant.Line("MessageReceiver Intro");
+                s.Send(Load(ds, relay.port, "3001", "1", "2001"));
+                Assert.True(s.WaitFor("unityLoadDone", 60), "viewer not loaded");
+                Assert.True(consultant.WaitFor("unityLoadDone", 30), "consultant not loaded");
+
+                // The consultant's layer-1 toggle reaches the viewer's.
+                var intro = Manager.nui.landscape.first.buttons.intro;
+                Assert.True(EngineLoop.RunUntil(() => intro.isOn, 20), "intro not followed");
+                // The session panel: the consultant's avatar from the data server, and the running time.
+                var remote = Manager.nui.remote;
+                Assert.True(EngineLoop.RunUntil(() => remote.avatar.texture != remote.defaultAvatar && remote.avatar.texture.width > 0, 20), "no avatar");
+                Assert.Matches(@"^00:00:\d\d$", remote.timeLabel.text);
+
+                // A camera snapshot in the room is applied at once, not one message later.
+                using (var raw = new Raw(relay.port))
+                {
+                    raw.Send("1002" + Room + "0000002001");
+                    Assert.Equal("90001002", raw.ReadText());
+                    var snap = new OLData();
+                    snap.p1.intro = 1;
+                    snap.csd = new ControlsData { active = 1, angleH = 33, angleV = 22, distance = 444, targetX = 100, targetY = 0, targetZ = -200 };
+                    raw.Send(Encoding.UTF8.GetBytes(Body("0000002001", "002", "")).Concat(OLData.GetBytes(snap)).ToArray());
+                    var data = Manager.main.controls.data;
+                    Assert.True(EngineLoop.RunUntil(() => data.angleHA == 33 && data.angleVA == 22 && data.distance == 444, 20), "camera not applied");
+                    Assert.True(intro.isOn);
+
+                    consultant.Line("MessageReceiver CloseRemote 0");
+                    Assert.True(consultant.WaitFor("unityCloseRemote 0", 20));
+                    string got;
+                    while ((got = raw.ReadText()).StartsWith("1004")) { }
+                    Assert.Equal("1006" + Room + "0000002001", got);
+                }
+            }
+        }
+
+        [Fact]
+        public void ConsultantSendsItsCameraAndItsEndButtonClosesTheSession()
+        {
+            using (var ds = new DataServer())
+            using (var relay = new Relay())
+            using (var viewer = new Raw(relay.port))
+            using (var s = LiveSession())
+            {
+                viewer.Send("1002" + Room + "0000003001");
+                Assert.Equal("90001002", viewer.ReadText());
+                s.Send(Load(ds, relay.port, "2001", "0", "3001"));
+                // The viewer's side of the handshake: the version, then ready once the consultant asks.
+                Assert.Equal(Body("0000002001", "998", "2.1"), viewer.ReadText());
+                viewer.Send(Body("0000003001", "998", "2.1"));
+                string got;
+                while ((got = viewer.ReadText()) != Body("0000002001", "999", "")) Assert.Equal(Body("0000002001", "998", "2.1"), got);
+                viewer.Send(Body("0000003001", "999", ""));
+                Assert.True(s.WaitFor("unityLoadDone", 60));
+
+                // A camera move while a key is held goes out as a snapshot with the camera active.
+                var ctrls = Manager.main.controls;
+                ctrls.data.angleHA = 47;
+                Input.SetKey(KeyCode.W, true);
+                s.Frames(2);
+                Input.SetKey(KeyCode.W, false);
+                OLData snap = null;
+                do
+                {
+                    var body = viewer.Read();
+                    Assert.Equal(Body("0000002001", "", ""), Encoding.UTF8.GetString(body, 0, 24));
+                    if (Encoding.UTF8.GetString(body, 24, 3) == "002") snap = OLData.GetData(body.Skip(27).ToArray());
+                } while (snap == null || snap.csd.active != 1);
+                Assert.Equal(1, snap.csd.active);
+                Assert.Equal(Mathf.RoundToInt(ctrls.data.angleHA), snap.csd.angleH);
+
+                // The end-session button: the host is told, and the relay tells the viewer.
+                ExecuteEvents.Execute(Manager.nui.remote.ok.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                Assert.True(s.WaitFor("unityCloseRemote", 20));
+                Assert.Equal("unityCloseRemote 0", s.activity.calls.Last(c => c.StartsWith("unityCloseRemote")));
+                while ((got = viewer.ReadText()).StartsWith("1004")) { }
+                Assert.Equal("1006" + Room + "0000002001", got);
+            }
+        }
+
+        // A viewer whose consultant never answers, answers an older version, never gets ready, or
+        // whose relay is not there: the dialog the code shows, then OK closes with the code's state.
+        [Theory]
+        [InlineData(null, "连接超时，请重新尝试.", 2)]
+        [InlineData("1.0", "对方版本过低，请提醒对方升级后重新尝试.", 2)]
+        [InlineData("2.1", "等待超时,请挂重新尝试.", 2)]
+        [InlineData("refused", "连接服务器出错，请重新尝试", 1)]
+        public void ViewerShowsTheDialogOfEachFailure(string consultantVersion, string message, int state)
+        {
+            using (var ds = new DataServer())
+            using (var relay = new Relay())
+            using (var consultant = new Raw(relay.port))
+            using (var s = LiveSession())
+            {
+                consultant.Send("1002" + Room + "0000002001");
+                Assert.Equal("90001002", consultant.ReadText());
+                bool joined = false, loaded = false;
+                OLNectwork.remoteState += m => { joined |= m.StartsWith("连接服务器成功"); loaded |= m.StartsWith("等待对方加载"); };
+                s.Send(Load(ds, consultantVersion == "refused" ? DataServer.FreePort() : relay.port, "3001", "1", "2001"));
+                try
+                {
+                    if (consultantVersion != "refused")
+                    {
+                        Assert.True(EngineLoop.RunUntil(() => joined, 30), "not in the room");
+                        if (consultantVersion != null)
+                        {
+                            consultant.Send(Body("0000002001", "998", consultantVersion));
+                            Assert.Equal(Body("0000003001", "998", "2.1"), consultant.ReadText());
+                        }
+                        if (consultantVersion == "2.1")
+                            Assert.True(EngineLoop.RunUntil(() => loaded, 60), "not loaded");
+                        // The waits count game seconds, so from here the frames run at a fixed half second.
+                        EngineLoop.fixedDeltaTime = 0.5;
+                    }
+                    Assert.True(s.WaitFor("unityDisplayDialog", 60), "no dialog");
+                }
+                finally { EngineLoop.fixedDeltaTime = 0; }
+                Assert.Equal("unityDisplayDialog " + message + " | 确定 | ", s.activity.calls.Last(c => c.StartsWith("unityDisplayDialog")));
+                Assert.DoesNotContain("unityLoadDone", s.activity.calls);
+                s.Send("MessageReceiver DisplayDialogReturn 2");
+                Assert.True(s.WaitFor("unityCloseRemote", 10));
+                Assert.Equal("unityCloseRemote " + state, s.activity.calls.Last(c => c.StartsWith("unityCloseRemote")));
+            }
+        }
+
+        [Fact]
+        public void NormalStartConnectsToNothing()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                using (var ds = new DataServer())
+                using (var s = LiveSession())
+                {
+                    s.Send(ds.LoadLine("1001", ",\"remoteServer\":\"127.0.0.1," + ((IPEndPoint)listener.LocalEndpoint).Port + "\""));
+                    Assert.True(s.WaitFor("unityLoadDone", 60));
+                    s.Frames(10);
+                    Assert.False(listener.Pending());
+                }
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void SocketClientSplitsAndJoinsFramesAndReportsClose()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var bodies = new BlockingCollection<string>();
+                var closed = new ManualResetEventSlim();
+                var client = new SocketClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, b => bodies.Add(Encoding.UTF8.GetString(b)), () => closed.Set());
+                var state = client.Connect();
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var stream = peer.GetStream();
+                    Assert.True(SpinWait.SpinUntil(() => state.isDone, 5000));
+                    Assert.Equal(string.Empty, state.error);
+
+                    // Several frames in one write, then one frame over several writes.
+                    var one = Encoding.UTF8.GetBytes("000003abc000000000002de");
+                    stream.Write(one, 0, one.Length);
+                    foreach (var part in new[] { "00", "0005h", "el", "lo" })
+                    {
+                        stream.Write(Encoding.UTF8.GetBytes(part), 0, part.Length);
+                        Thread.Sleep(50);
+                    }
+                    var got = new List<string>();
+                    for (int i = 0; i < 4; i++) { Assert.True(bodies.TryTake(out var b, 5000)); got.Add(b); }
+                    Assert.Equal(new[] { "abc", "", "de", "hello" }, got);
+
+                    var sent = client.Send(Encoding.UTF8.GetBytes("000002hi"));
+                    Assert.True(SpinWait.SpinUntil(() => sent.isDone, 5000));
+                    Assert.Equal("000002hi", Encoding.UTF8.GetString(ReadAll(stream, 8)));
+                }
+                Assert.True(closed.Wait(5000), "close not reported");
+                Assert.False(client.connected);
+
+                // Nothing listening: the connect fails with an error.
+                var refused = new SocketClient("127.0.0.1", DataServer.FreePort(), b => { }).Connect();
+                Assert.True(SpinWait.SpinUntil(() => refused.isDone, 6000));
+                Assert.NotEqual(string.Empty, refused.error);
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void HTcpProtocolTalksToALocalPeer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var tcp = HTcpProtocol.GetInstance();
+            var feedback = new BlockingCollection<string>();
+            try
+            {
+                EngineLoop.Reset();
+                new GameObject("Loom").AddComponent<Loom>();
+                tcp.OperationRoomCom = Encoding.UTF8.GetBytes("ROOM");
+                tcp.Heartbeat = Encoding.UTF8.GetBytes("HB");
+                tcp.StanLength = 10;
+                tcp.Feedback = (b, len) => feedback.Add(Encoding.UTF8.GetString(b, 0, len));
+                tcp.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var stream = peer.GetStream();
+                    // The operation-room command goes out on connect; sends follow.
+                    Assert.Equal("ROOM", Encoding.UTF8.GetString(ReadAll(stream, 4)));
+                    Assert.True(SpinWait.SpinUntil(() => tcp.IsConnected, 5000));
+                    tcp.SendMessage(Encoding.UTF8.GetBytes("hello"));
+                    Assert.Equal("hello", Encoding.UTF8.GetString(ReadAll(stream, 5)));
+
+                    // Fixed-size packets are queued in order; other known sizes go to the feedback.
+                    foreach (var p in new[] { "packet-one", "packet-two", "10091000" })
+                    {
+                        stream.Write(Encoding.UTF8.GetBytes(p), 0, p.Length);
+                        Thread.Sleep(100);
+                    }
+                    Assert.True(feedback.TryTake(out var fb, 5000));
+                    Assert.Equal("10091000", fb);
+                    Assert.True(tcp.HasNewData);
+                    Assert.Equal(new[] { "packet-one", "packet-two" }, tcp.ReceQueueData.Select(b => Encoding.UTF8.GetString(b)).ToArray());
+                    tcp.ReceQueueData.Clear();
+
+                    // Across threads, a packet reaches the frame loop as a copy.
+                    var onUnity = new List<string>();
+                    tcp.UseCrossCall = true;
+                    tcp.ReceiveUnity = b => onUnity.Add(Encoding.UTF8.GetString(b));
+                    stream.Write(Encoding.UTF8.GetBytes("packet-3rd"), 0, 10);
+                    Assert.True(EngineLoop.RunUntil(() => onUnity.Count == 1, 5));
+                    Assert.Equal("packet-3rd", onUnity[0]);
+                    tcp.UseCrossCall = false;
+
+                    // After three idle seconds the heartbeat goes out.
+                    stream.ReadTimeout = 6000;
+                    Assert.Equal("HB", Encoding.UTF8.GetString(ReadAll(stream, 2)));
+
+                    // Close, then reconnect to the same end point.
+                    tcp.CloseSocket();
+                    Assert.False(tcp.IsConnected);
+                    Assert.Equal(0, stream.Read(new byte[1], 0, 1));
+                }
+                tcp.Connect();
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var stream = peer.GetStream();
+                    Assert.Equal("ROOM", Encoding.UTF8.GetString(ReadAll(stream, 4)));
+                    Assert.True(SpinWait.SpinUntil(() => tcp.IsConnected, 5000));
+                    // Close reset the packet size: the next packet's 6-digit header sets it again.
+                    stream.Write(Encoding.UTF8.GetBytes("000003abc"), 0, 9);
+                    Assert.True(SpinWait.SpinUntil(() => tcp.StanLength == 9, 5000));
+                    // A reset connection is reported as the network-broken feedback.
+                    peer.Client.LingerState = new LingerOption(true, 0);
+                    peer.Client.Close();
+                }
+                Assert.True(feedback.TryTake(out var broken, 5000));
+                Assert.Equal("10091000", broken);
+            }
+            finally
+            {
+                tcp.CloseSocket(true);
+                listener.Stop();
+                EngineLoop.Reset();
+            }
+        }
+    }
+}
