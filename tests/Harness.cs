@@ -97,6 +97,7 @@ namespace Tests
             m_Process.ErrorDataReceived += (s, e) => { };
             m_Process.BeginErrorReadLine();
             var line = m_Process.StandardOutput.ReadLine();
+            if (line == null || !line.StartsWith("listening")) Dispose();
             Assert.StartsWith("listening", line);
         }
 

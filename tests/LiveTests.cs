@@ -31,7 +31,9 @@ namespace Tests
             public Relay()
             {
                 m_Process = Start(Path.Combine(AppContext.BaseDirectory, "RelayServer.dll") + " " + port, null);
-                Assert.Equal("listening " + port, m_Process.StandardOutput.ReadLine());
+                var line = m_Process.StandardOutput.ReadLine();
+                if (line != "listening " + port) Stop(m_Process);
+                Assert.Equal("listening " + port, line);
             }
 
             public void Dispose() { Stop(m_Process); }
@@ -83,12 +85,24 @@ namespace Tests
                 m_Stream.Write(frame, 0, frame.Length);
             }
 
+            System.Threading.Tasks.Task<byte[]> m_Pending;
+
             // The next frame's body, running the in-process host's frames while it waits.
             public byte[] Read(double seconds = 20)
             {
-                var task = System.Threading.Tasks.Task.Run(() => { var h = ReadAll(m_Stream, 6); return ReadAll(m_Stream, int.Parse(Encoding.UTF8.GetString(h))); });
-                Assert.True(EngineLoop.RunUntil(() => task.IsCompleted, seconds), "no frame");
-                return task.Result;
+                Assert.True(TryRead(seconds, out var body), "no frame");
+                return body;
+            }
+
+            // As Read; a frame not yet come is still read by the next call.
+            public bool TryRead(double seconds, out byte[] body)
+            {
+                if (m_Pending == null)
+                    m_Pending = System.Threading.Tasks.Task.Run(() => { var h = ReadAll(m_Stream, 6); return ReadAll(m_Stream, int.Parse(Encoding.UTF8.GetString(h))); });
+                bool done = EngineLoop.RunUntil(() => m_Pending.IsCompleted, seconds);
+                body = done ? m_Pending.Result : null;
+                if (done) m_Pending = null;
+                return done;
             }
 
             public string ReadText(double seconds = 20) { return Encoding.UTF8.GetString(Read(seconds)); }
@@ -256,8 +270,15 @@ namespace Tests
                         Assert.True(EngineLoop.RunUntil(() => joined, 30), "not in the room");
                         if (consultantVersion != null)
                         {
-                            consultant.Send(Body("0000002001", "998", consultantVersion));
-                            Assert.Equal(Body("0000003001", "998", "2.1"), consultant.ReadText());
+                            // The viewer's join may not have reached the relay yet, so the version goes out
+                            // every half second until answered, as the consultant's own code sends it.
+                            byte[] answer = null;
+                            for (int i = 0; i < 40 && answer == null; i++)
+                            {
+                                consultant.Send(Body("0000002001", "998", consultantVersion));
+                                consultant.TryRead(0.5, out answer);
+                            }
+                            Assert.Equal(Body("0000003001", "998", "2.1"), answer == null ? "no frame" : Encoding.UTF8.GetString(answer));
                         }
                         if (consultantVersion == "2.1")
                             Assert.True(EngineLoop.RunUntil(() => loaded, 60), "not loaded");

@@ -20,10 +20,17 @@ namespace Tests
         sealed class VR : IDisposable
         {
             public readonly DataServer server = new DataServer();
-            public readonly Session s = new Session();
+            public readonly Session s;
             public VRManager vm;
 
             public VR()
+            {
+                // A failing setup disposes what it started: the data server and the session.
+                try { s = new Session(); Setup(); }
+                catch { Dispose(); throw; }
+            }
+
+            void Setup()
             {
                 s.Send(server.LoadLine());
                 Assert.True(s.WaitFor("unityLoadDone"));
@@ -52,7 +59,7 @@ namespace Tests
             public void Dispose()
             {
                 EngineLoop.fixedDeltaTime = 0;
-                s.Dispose();
+                if (s != null) s.Dispose();
                 server.Dispose();
             }
         }

@@ -299,7 +299,8 @@ namespace VELNELIA
 				// list.
 				fileInfo = JsonMapper.ToObject<Dictionary<string, string>>(Config.GetOption(fileinfoKey));
 
-				offline = true;
+				// Offline is set only once every ping has failed: DLManager fails any uncached item
+				// added while the flag is up, such as the remote avatar requested during the ping.
 				int tryPingTimes = 0;
 				// One attempt plus up to three retries, four pings in all, with no delay between
 				// them.
@@ -319,6 +320,7 @@ namespace VELNELIA
 						tryPingTimes ++;
 						continue;
 					}
+					offline = true;
 					break;
 				}
 				
