@@ -20,19 +20,9 @@ namespace VELNELIA.VALDEZO
         {
             UITweenEulerAngles tween = Begin<UITweenEulerAngles>(go, duration);
             Vector3 cur = go.transform.localEulerAngles;
-            tween.from = new Vector3(Near(cur.x, angles.x), Near(cur.y, angles.y), Near(cur.z, angles.z));
+            tween.from = angles - new Vector3(Mathf.DeltaAngle(cur.x, angles.x), Mathf.DeltaAngle(cur.y, angles.y), Mathf.DeltaAngle(cur.z, angles.z));
             tween.to = angles;
             return tween;
-        }
-
-        static float Near(float angle, float target)
-        {
-            float d = (angle - target) % 360f;
-            if (d > 180f)
-                d -= 360f;
-            else if (d < -180f)
-                d += 360f;
-            return target + d;
         }
     }
 }

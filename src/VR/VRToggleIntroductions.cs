@@ -7,26 +7,9 @@ namespace VELNELIA.VALDEZO.VR
     /// Switching on shows the project introduction in both the landscape UI and VR, with its VR
     /// labels; switching off hides them.
     /// </summary>
-    public class VRToggleIntroductions : VRToggleBase
+    public class VRToggleIntroductions : VRToggleSection
     {
-        public override void OnToggleTrue()
-        {
-            base.OnToggleTrue();
-            Manager.nui.landscape.first.buttons.intro.isOn = true;
-            vrManager.vr3DLabelRoot.transIntroductions.gameObject.SetActive(true);
-        }
-
-        public override void OnToggleFalse()
-        {
-            base.OnToggleFalse();
-            // 横屏界面的开关仍打开时才关闭: 通过"未选中"开关关闭, 以免开关组不允许全部关闭
-            Toggle toggle = Manager.nui.landscape.first.buttons.intro;
-            if (toggle.isOn)
-            {
-                Manager.nui.landscape.first.buttons.unactive.isOn = true;
-                toggle.isOn = false;
-            }
-            vrManager.vr3DLabelRoot.transIntroductions.gameObject.SetActive(false);
-        }
+        protected override Toggle landscapeToggle { get { return Manager.nui.landscape.first.buttons.intro; } }
+        protected override Transform labels { get { return vrManager.vr3DLabelRoot.transIntroductions; } }
     }
 }
