@@ -172,7 +172,6 @@ namespace VELNELIA.VALDEZO
                         state.isDone = true;
                         state.error = "Time Out!";
                     }
-                    m_Connected = true;
                 });
             }
             catch (Exception ex)
@@ -306,6 +305,7 @@ namespace VELNELIA.VALDEZO
             }
             if (succeed)
             {
+                m_Connected = true;
                 m_Receive = true;
                 m_ReceiveThread = new Thread(Receive);
                 m_ReceiveThread.IsBackground = true;

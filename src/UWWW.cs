@@ -210,8 +210,6 @@ namespace VELNELIA.VALDEZO
                 yield return new WaitForEndOfFrame();
             }
 
-            m_IsDone = true;
-
             if (!string.IsNullOrEmpty(m_WWW.error))
             {
                 m_Error = "WWW.error:" + m_WWW.error;
@@ -260,6 +258,7 @@ namespace VELNELIA.VALDEZO
             }
             // A retry that succeeded clears the error of the attempts before it.
             m_Error = string.Empty;
+            m_IsDone = true;
 
             // Only the first 11 bytes are checked for "operFlag", so the server-status check
             // applies only to responses that start with that field.

@@ -84,10 +84,10 @@ namespace Tests
             return path;
         }
 
-        public DataServer(int port = 0)
+        public DataServer(int port = 0, string root = null)
         {
             this.port = port == 0 ? FreePort() : port;
-            var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DataServer.dll")}\" {this.port} \"{SampleRoot}\"")
+            var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DataServer.dll")}\" {this.port} \"{root ?? SampleRoot}\"")
             {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,

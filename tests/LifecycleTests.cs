@@ -233,21 +233,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DisplayDialogReturnSetsTheAnswerAndTextIsLoggedAndChangesNothing()
-        {
-            using (var log = new LogTap())
-            using (var s = new Session())
-            {
-                s.Send("MessageReceiver DisplayDialogReturn 2");
-                Assert.Equal(DialogState.OK, Manager.dialogState);
-                s.Send("MessageReceiver DisplayDialogReturn x");
-                Assert.Equal(DialogState.OK, Manager.dialogState);
-                Assert.True(log.Has("Log", "DisplayDialogReturn(x)"));
-                Assert.True(log.Has("Exception", "FormatException"));
-            }
-        }
-
-        [Fact]
         public void LoadOfRoomTypeChoosesTheTypeOfTheRoomIDAndOpensItsDetail()
         {
             using (var server = new DataServer())

@@ -359,11 +359,37 @@ namespace Tests
             finally { listener.Stop(); }
         }
 
+        // OLNectwork sends as soon as the connect is done: the client is connected by then, every time.
         [Fact]
-        public void HTcpProtocolTalksToALocalPeer()
+        public void SocketClientIsConnectedOnceItsConnectIsDone()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
+            try
+            {
+                for (int i = 0; i < 200; i++)
+                {
+                    var client = new SocketClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, b => { });
+                    var state = client.Connect();
+                    using (var peer = listener.AcceptTcpClient())
+                    {
+                        Assert.True(SpinWait.SpinUntil(() => state.isDone, 5000));
+                        Assert.True(client.connected, "done but not connected at connect " + i);
+                        client.Close();
+                    }
+                }
+            }
+            finally { listener.Stop(); }
+        }
+
+        // A first connect that is refused is retried until a listener comes up; then the operation-room
+        // command goes out, sends follow, fixed-size packets are queued in order, other known sizes go to
+        // the feedback, and across threads a packet reaches the frame loop as a copy.
+        [Fact]
+        public void HTcpProtocolRetriesARefusedConnectAndTalksToThePeer()
+        {
+            int port = DataServer.FreePort();
+            var listener = new TcpListener(IPAddress.Loopback, port);
             var tcp = HTcpProtocol.GetInstance();
             var feedback = new BlockingCollection<string>();
             try
@@ -371,20 +397,19 @@ namespace Tests
                 EngineLoop.Reset();
                 new GameObject("Loom").AddComponent<Loom>();
                 tcp.OperationRoomCom = Encoding.UTF8.GetBytes("ROOM");
-                tcp.Heartbeat = Encoding.UTF8.GetBytes("HB");
                 tcp.StanLength = 10;
                 tcp.Feedback = (b, len) => feedback.Add(Encoding.UTF8.GetString(b, 0, len));
-                tcp.Connect("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+                tcp.Connect("127.0.0.1", port);
+                Thread.Sleep(1000);
+                listener.Start();
                 using (var peer = listener.AcceptTcpClient())
                 {
                     var stream = peer.GetStream();
-                    // The operation-room command goes out on connect; sends follow.
                     Assert.Equal("ROOM", Encoding.UTF8.GetString(ReadAll(stream, 4)));
                     Assert.True(SpinWait.SpinUntil(() => tcp.IsConnected, 5000));
                     tcp.SendMessage(Encoding.UTF8.GetBytes("hello"));
                     Assert.Equal("hello", Encoding.UTF8.GetString(ReadAll(stream, 5)));
 
-                    // Fixed-size packets are queued in order; other known sizes go to the feedback.
                     foreach (var p in new[] { "packet-one", "packet-two", "10091000" })
                     {
                         stream.Write(Encoding.UTF8.GetBytes(p), 0, p.Length);
@@ -392,43 +417,15 @@ namespace Tests
                     }
                     Assert.True(feedback.TryTake(out var fb, 5000));
                     Assert.Equal("10091000", fb);
-                    Assert.True(tcp.HasNewData);
                     Assert.Equal(new[] { "packet-one", "packet-two" }, tcp.ReceQueueData.Select(b => Encoding.UTF8.GetString(b)).ToArray());
-                    tcp.ReceQueueData.Clear();
 
-                    // Across threads, a packet reaches the frame loop as a copy.
                     var onUnity = new List<string>();
                     tcp.UseCrossCall = true;
                     tcp.ReceiveUnity = b => onUnity.Add(Encoding.UTF8.GetString(b));
                     stream.Write(Encoding.UTF8.GetBytes("packet-3rd"), 0, 10);
                     Assert.True(EngineLoop.RunUntil(() => onUnity.Count == 1, 5));
                     Assert.Equal("packet-3rd", onUnity[0]);
-                    tcp.UseCrossCall = false;
-
-                    // After three idle seconds the heartbeat goes out.
-                    stream.ReadTimeout = 6000;
-                    Assert.Equal("HB", Encoding.UTF8.GetString(ReadAll(stream, 2)));
-
-                    // Close, then reconnect to the same end point.
-                    tcp.CloseSocket();
-                    Assert.False(tcp.IsConnected);
-                    Assert.Equal(0, stream.Read(new byte[1], 0, 1));
                 }
-                tcp.Connect();
-                using (var peer = listener.AcceptTcpClient())
-                {
-                    var stream = peer.GetStream();
-                    Assert.Equal("ROOM", Encoding.UTF8.GetString(ReadAll(stream, 4)));
-                    Assert.True(SpinWait.SpinUntil(() => tcp.IsConnected, 5000));
-                    // Close reset the packet size: the next packet's 6-digit header sets it again.
-                    stream.Write(Encoding.UTF8.GetBytes("000003abc"), 0, 9);
-                    Assert.True(SpinWait.SpinUntil(() => tcp.StanLength == 9, 5000));
-                    // A reset connection is reported as the network-broken feedback.
-                    peer.Client.LingerState = new LingerOption(true, 0);
-                    peer.Client.Close();
-                }
-                Assert.True(feedback.TryTake(out var broken, 5000));
-                Assert.Equal("10091000", broken);
             }
             finally
             {

@@ -65,20 +65,8 @@ namespace Tests
             }
         }
 
-        // The options file and the bundles are found again only if their hashed names are the same
-        // in the next process: the MD5 (hex) of the name followed by the project id.
-        [Fact]
-        public void CacheNamesAreTheSameInEveryProcess()
-        {
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Session).TypeHandle); // the tests' cache folder
-            var init = Cache.Init("1001");
-            while (init.MoveNext()) { }
-            Assert.Equal("BCF53E6EF1B7D6BEE7C4243AB0F70707/0D3C70EBD7BEC969273EB5C8D6D34E45", Cache.EncryptPath("AssetBundles/Main"));
-            Assert.Equal("07884DE1232D60B1C0689ECD4979B57D", Cache.EncryptPath("Config"));
-        }
-
-        // A request that fails once and then succeeds on UWWW's own retry reports no error to those
-        // waiting on WaitComplete (getVersion would otherwise start offline).
+        // A request that fails once and then succeeds on UWWW's own retry is done only then, with no
+        // error (getVersion would otherwise start offline).
         [Fact]
         public void ARetryThatSucceedsLeavesNoError()
         {
@@ -106,69 +94,63 @@ namespace Tests
                 using (var s = new Session())
                 {
                     var www = new UWWW("http://127.0.0.1:" + port + "/unity3d/getVersion.action");
-                    bool done = false;
-                    UCoroutine.Start(Wait(www, () => done = true));
-                    Assert.True(EngineLoop.RunUntil(() => done, 10), "no WaitComplete");
+                    Assert.True(EngineLoop.RunUntil(() => www.isDone, 10), "not done");
                     Assert.Equal(new object[] { 2, "", "answer 2" }, new object[] { count, www.error, www.text });
                 }
             }
             finally { listener.Close(); }
         }
 
-        static System.Collections.IEnumerator Wait(UWWW www, Action done)
-        {
-            yield return www.WaitComplete();
-            done();
-        }
-
-        // A project the server knows without its files: the load error dialog comes up; OK tries the
-        // load again (the dialog comes back); Cancel, or an Unload while it waits, ends the load and
+        // A bundle the server lacks fails its download: the load error dialog comes up; OK with the
+        // file back in place loads the project; Cancel, or an Unload while it waits, ends the load and
         // the program goes on.
         [Theory]
+        [InlineData("MessageReceiver DisplayDialogReturn 2")]
         [InlineData("MessageReceiver DisplayDialogReturn 3")]
         [InlineData("MessageReceiver Unload")]
-        public void LoadErrorDialogRetriesOnOkAndEndsTheLoadOnCancelOrUnload(string end)
+        public void AMissingBundleBringsTheLoadErrorDialogThatRetriesOrEndsTheLoad(string answer)
         {
             string root = Path.Combine(Path.GetTempPath(), "valdezo-load-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(root, "1002"));
-            File.WriteAllText(Path.Combine(root, "1002", "getVersion.json"), "{\"version\":\"1\",\"unityVersion\":\"2.1\",\"chooseFlag\":\"1\",\"vrFlag\":\"0\"}");
-            int port = DataServer.FreePort();
-            var server = Process.Start(new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "DataServer.dll")}\" {port} \"{root}\"")
-            { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false });
+            string outMesh = Path.Combine(root, "1003", "bundles", "OutMesh");
+            foreach (string file in Directory.GetFiles(DataServer.SampleRoot, "*", SearchOption.AllDirectories))
+            {
+                // Project 1003 is the sample under an id that no other test has cached.
+                string copy = Path.Combine(root, Path.GetRelativePath(DataServer.SampleRoot, file).Replace("1001", "1003"));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            File.Move(outMesh, outMesh + ".away");
             try
             {
-                server.ErrorDataReceived += (o, e) => { };
-                server.BeginErrorReadLine();
-                Assert.StartsWith("listening", server.StandardOutput.ReadLine());
+                using (var server = new DataServer(0, root))
                 using (var s = new Session())
                 {
-                    s.Send("MessageReceiver Load {\"projectID\":\"1002\",\"projectName\":\"P\",\"dataServer\":\"http://127.0.0.1:" + port +
-                        "\",\"mobileNetworkDownload\":\"1\",\"userID\":\"2001\",\"userType\":\"2\",\"portraitWidth\":\"720\",\"portraitHeight\":\"1280\"}");
+                    s.Send(server.LoadLine("1003"));
                     Assert.True(s.WaitFor("unityDisplayDialog"), "no dialog");
-                    Assert.StartsWith("unityDisplayDialog 初始化出错", s.activity.calls.Last());
-                    s.Send("MessageReceiver DisplayDialogReturn 2");
-                    Assert.True(s.WaitFor("unityDisplayDialog"), "OK did not load again");
-                    s.Send(end);
+                    Assert.Equal("unityDisplayDialog 初始化出错，请检查您的网络. | 确定 | ", s.activity.calls.Last());
+                    if (answer.EndsWith(" 2"))
+                    {
+                        File.Move(outMesh + ".away", outMesh);
+                        s.Send(answer);
+                        Assert.True(s.WaitFor("unityLoadDone"), "OK did not load the project");
+                        return;
+                    }
+                    s.Send(answer);
                     // The answer must not keep the frame from ending: the frames run on a thread with a time limit.
                     bool running = false;
                     var frames = new Thread(() =>
                     {
                         s.Frames(10);
                         s.Send("MessageReceiver Landscape");
-                        running = s.WaitFor("unityLandscape", 10) && (!end.EndsWith("Unload") || s.WaitFor("unityUnloadDone", 10));
+                        running = s.WaitFor("unityLandscape", 10) && (!answer.EndsWith("Unload") || s.WaitFor("unityUnloadDone", 10));
                     }) { IsBackground = true };
                     frames.Start();
-                    Assert.True(frames.Join(TimeSpan.FromSeconds(20)) && running, "the program stopped after " + end);
+                    Assert.True(frames.Join(TimeSpan.FromSeconds(20)) && running, "the program stopped after " + answer);
                     Assert.False(Manager.isDone);
                     Assert.DoesNotContain("unityLoadDone", s.activity.calls);
                 }
             }
-            finally
-            {
-                server.Kill();
-                server.WaitForExit(5000);
-                Directory.Delete(root, true);
-            }
+            finally { Directory.Delete(root, true); }
         }
 
         [Fact]

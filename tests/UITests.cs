@@ -194,6 +194,33 @@ namespace Tests
             }
         }
 
+        // 2b. A pinch in the picture viewer stops the scrolling; once the fingers lift, the picture can
+        // be dragged again and the controls are as before.
+        [Fact]
+        public void ViewerScrollsAgainAfterAPinchEnds()
+        {
+            using (var server = new DataServer())
+            using (var s = new Session())
+            {
+                Load(s, server);
+                var b = Manager.nui.landscape.first.buttons;
+                Assert.True(Until(() => b.location.interactable));
+                Tap(b.location);
+                var scroll = F<ScrollRect>(PictureViewer.current, "m_ScrollRect");
+                bool canCtrl = UControls.canCtrl;
+                Touch T(int id, float x, TouchPhase p) { return new Touch { fingerId = id, position = new Vector2(x, 100), phase = p }; }
+                Input.SetTouches(T(0, 100, TouchPhase.Stationary), T(1, 200, TouchPhase.Began));
+                s.Frames(1);
+                Assert.False(scroll.enabled);
+                UControls.canCtrl = !canCtrl;
+                Input.SetTouches(T(0, 100, TouchPhase.Ended), T(1, 300, TouchPhase.Ended));
+                s.Frames(1);
+                Input.SetTouches();
+                Assert.True(scroll.enabled, "the picture cannot be dragged");
+                Assert.Equal(canCtrl, UControls.canCtrl);
+            }
+        }
+
         // 3. Room-type list: one button per type of the sample's Data; choosing one plays its type
         // view, shows its boxes and the title; back returns to layer 1.
         [Fact]

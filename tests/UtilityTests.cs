@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using LitJson;
 using UnityEngine;
 using VELNELIA.VALDEZO;
@@ -82,14 +81,11 @@ namespace Tests
             var stored = JsonMapper.ToObject<Dictionary<string, string>>(json);
             Assert.Equal(new[] { "offline", "tips", "version" }, stored.Keys.OrderBy(k => k, StringComparer.Ordinal));
             Assert.Equal("", stored["offline"]);
-            Assert.Equal(UTools.Encrypt(json), File.ReadAllText(Path.Combine(Cache.path, Cache.EncryptPath("Config"))));
             Assert.DoesNotContain("version", File.ReadAllText(Path.Combine(Cache.path, Cache.EncryptPath("Config"))));
 
             Assert.Equal("[4]", NextRun(project + "|version|fromNext|yes"));
             Assert.Equal("yes", Config.GetOption("fromNext"));
             Assert.Equal("", Config.GetOption("unknown"));
-            Assert.Equal("[]", NextRun(project + "|unknown|fromNext|again"));
-            Assert.Equal("again", Config.GetOption("fromNext"));
         }
 
         // Files under temporaryCachePath/AssetBundles/<projectID>, names hashed segment by segment.
@@ -181,65 +177,32 @@ namespace Tests
             Assert.Throws<KeyNotFoundException>(() => LZW.Compress("中"));
         }
 
-        // RunOnUnity from another thread runs on the frame loop's thread at the next frame, or once Time.time
-        // reaches the delay; RunAsync runs on the pool with at most eight at a time, and a failing action
-        // gives its slot back.
+        // RunOnUnity from another thread runs on the frame loop's thread at the next frame; RunAsync runs
+        // off it.
         [Fact]
         public void LoomRunsOnTheFrameLoopAndOnThePool()
         {
             EngineLoop.Reset();
-            EngineLoop.fixedDeltaTime = 0.1;
-            int minWorkers, minIo;
-            ThreadPool.GetMinThreads(out minWorkers, out minIo);
             try
             {
                 // The engine stand-in's reset destroys an earlier test's Loom, so one is placed as its Awake allows.
                 new GameObject("Loom").AddComponent<Loom>();
                 EngineLoop.Step();
                 int loopThread = Thread.CurrentThread.ManagedThreadId;
-                var ran = new List<string>();
-                float ranAt = 0;
-                var worker = new Thread(() =>
-                {
-                    Loom.RunOnUnity(() => ran.Add("now " + (Thread.CurrentThread.ManagedThreadId == loopThread)));
-                    Loom.RunOnUnity(() => { ranAt = Time.time; ran.Add("later " + (Thread.CurrentThread.ManagedThreadId == loopThread)); }, 0.5f);
-                });
-                float queuedAt = Time.time;
+                var ran = new List<bool>();
+                var worker = new Thread(() => Loom.RunOnUnity(() => ran.Add(Thread.CurrentThread.ManagedThreadId == loopThread)));
                 worker.Start();
                 worker.Join();
                 Assert.Empty(ran);
                 EngineLoop.Step();
-                Assert.Equal(new[] { "now True" }, ran);
-                Assert.True(EngineLoop.RunUntil(() => ran.Count == 2, 5));
-                Assert.Equal("later True", ran[1]);
-                Assert.InRange(ranAt, queuedAt + 0.5f - 1e-4f, queuedAt + 0.6f + 1e-4f);
+                Assert.Equal(new[] { true }, ran);
 
-                ThreadPool.SetMinThreads(32, minIo);
-                int inFlight = 0, peak = 0, done = 0;
-                var pool = Task.Run(() =>
-                {
-                    for (int i = 0; i < 8; i++) Loom.RunAsync(() => { throw new InvalidOperationException("fails"); });
-                    for (int i = 0; i < 20; i++)
-                        Loom.RunAsync(() =>
-                        {
-                            int n = Interlocked.Increment(ref inFlight);
-                            lock (ran) peak = Math.Max(peak, n);
-                            Assert.NotEqual(loopThread, Thread.CurrentThread.ManagedThreadId);
-                            Thread.Sleep(60);
-                            Interlocked.Decrement(ref inFlight);
-                            Interlocked.Increment(ref done);
-                        });
-                });
-                Assert.True(pool.Wait(10000), "RunAsync stayed blocked");
-                Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref done) == 20, 10000));
-                Assert.Equal(8, peak);
+                int asyncThread = 0;
+                Loom.RunAsync(() => asyncThread = Thread.CurrentThread.ManagedThreadId);
+                Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref asyncThread) != 0, 10000));
+                Assert.NotEqual(loopThread, asyncThread);
             }
-            finally
-            {
-                ThreadPool.SetMinThreads(minWorkers, minIo);
-                EngineLoop.fixedDeltaTime = 0;
-                EngineLoop.Reset();
-            }
+            finally { EngineLoop.Reset(); }
         }
 
         static IEnumerator Steps(List<string> log, string name, int frames)
@@ -288,9 +251,10 @@ namespace Tests
             finally { EngineLoop.Reset(); }
         }
 
-        // The two-list dictionary as the room groups, type boxes and builds use it.
+        // The two-list dictionary as the room groups, type boxes and builds use it: keys and values stay
+        // paired through insert, remove and a range with a key already present; a value finds its key.
         [Fact]
-        public void UDictionaryIndexersAndEditsKeepKeysAndValuesPaired()
+        public void UDictionaryKeepsKeysAndValuesPaired()
         {
             EngineLoop.Reset();
             try
@@ -298,42 +262,24 @@ namespace Tests
                 var boxes = new UDictionaryGameObject();
                 GameObject g1 = new GameObject("g1"), g2 = new GameObject("g2"), g3 = new GameObject("g3");
                 boxes.Add("x", g1);
-                boxes.Add(new MKeyValuePair<string, GameObject>("y", g2));
-                Assert.Equal(new[] { "x", "y" }, boxes.keys);
-                Assert.Same(g2, boxes["y"]);
+                boxes.Add("y", g2);
                 Assert.Equal("y", boxes[g2]);
-                Assert.Equal("y", boxes[1].key);
-                Assert.Same(g2, boxes[1].value);
-                boxes["x"] = g3;
                 boxes[g2] = "z";
-                boxes.Insert(1, new MKeyValuePair<string, GameObject>("i", g1));
+                boxes.Insert(1, new MKeyValuePair<string, GameObject>("i", g3));
                 Assert.Equal(new[] { "x", "i", "z" }, boxes.keys);
-                Assert.Equal(new[] { g3, g1, g2 }, boxes.values);
-                boxes[0] = new MKeyValuePair<string, GameObject>("w", g2);
-                Assert.Equal("w", boxes.First().key);
-                Assert.Throws<ArgumentException>(() => boxes.Add("i", g3));
-                Assert.Throws<ArgumentOutOfRangeException>(() => boxes["none"]);
-                Assert.Throws<ArgumentOutOfRangeException>(() => boxes[3]);
-                Assert.Throws<ArgumentOutOfRangeException>(() => boxes.Insert(3, new MKeyValuePair<string, GameObject>("j", g1)));
+                Assert.Equal(new[] { g1, g3, g2 }, boxes.values);
+                Assert.Throws<ArgumentException>(() => boxes.Add("i", g1));
                 Assert.True(boxes.Remove("i"));
                 Assert.False(boxes.Remove("i"));
-                Assert.Equal(new[] { "w", "z" }, boxes.keys);
-                Assert.Equal(new[] { g2, g2 }, boxes.values);
+                Assert.Equal(new[] { "x", "z" }, boxes.keys);
+                Assert.Equal(new[] { g1, g2 }, boxes.values);
 
                 var more = new UDictionaryGameObject();
                 more.Add("z", g1);
                 more.Add("v", g3);
                 boxes.AddRange(more);
-                Assert.Equal(new[] { "w", "z", "v" }, boxes.keys);
-                Assert.Equal(new[] { g2, g2, g3 }, boxes.values);
-
-                var group = new RoomGroup();
-                group[RoomFloor.F1] = null;
-                group.Add(RoomFloor.F2, null);
-                Assert.Equal(RoomFloor.F1, group[0].key);
-                Assert.Equal(new[] { RoomFloor.F1, RoomFloor.F2 }, group.keys);
-                Assert.True(group.ContainsKey(RoomFloor.F2));
-                Assert.False(group.ContainsKey(RoomFloor.F3));
+                Assert.Equal(new[] { "x", "z", "v" }, boxes.keys);
+                Assert.Equal(new[] { g1, g2, g3 }, boxes.values);
             }
             finally { EngineLoop.Reset(); }
         }

@@ -208,6 +208,7 @@ namespace VELNELIA.VALDEZO.Live
             mSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
             {
+                if (tcpEndPoint == null) tcpEndPoint = new IPEndPoint(IPAddress.Parse(host), port);
                 //BeginConnect()使用异步的方式进行net连接。
                 IAsyncResult result = mSocket.BeginConnect(host, port, new AsyncCallback(OnConnectResult), mSocket);
                 //连接超时（3s），中断连接

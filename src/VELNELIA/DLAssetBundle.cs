@@ -91,14 +91,6 @@ namespace VELNELIA
                     try { m_AssetBundle = AssetBundle.LoadFromMemory(bytes); }
                     catch (Exception e) { UDebug.LogException(e); }
                 }
-                if (m_AssetBundle == null)
-                {
-                    // The bad copy is dropped and the item reset, so the next Add downloads it.
-                    Cache.Delete(cachePath);
-                    DLManager.Cancel(this);
-                    error = "加载AssetBundle失败：" + m_Name;
-                    UDebug.LogError(error);
-                }
             }
 
             /// <summary>

@@ -89,8 +89,7 @@ namespace VELNELIA
             }
 
             /// <summary>
-            /// A valid cached copy finishes the item at once; offline without one it fails, the
-            /// only way an item ends with an error.
+            /// A valid cached copy finishes the item at once; any other is downloaded.
             /// </summary>
             static void Enqueue(DLItem item, bool first)
             {
@@ -102,11 +101,6 @@ namespace VELNELIA
                         m_Items.Add(item);
                     if (item.LoadCache())
                         return;
-                    if (NetDataManager.offline)
-                    {
-                        item.Finish("离线状态下没有缓存：" + item.name);
-                        return;
-                    }
                     item.queued = true;
                 }
                 else if (!first || item == m_Current)
@@ -157,13 +151,9 @@ namespace VELNELIA
                         item.Finish(null);
                         continue;
                     }
-                    // A failed download stays pending and is tried again after the others, so
-                    // waiting callers never see an error they cannot retry.
-                    item.error = string.IsNullOrEmpty(www.error) ? "文件大小不符：" + item.name : www.error;
-                    item.progress = 0;
+                    // A failed download ends the item with its error.
+                    item.Finish(string.IsNullOrEmpty(www.error) ? "文件大小不符：" + item.name : www.error);
                     UDebug.LogError("下载出错：" + item.name + "\n" + item.error);
-                    m_List.Add(item);
-                    yield return new WaitForSeconds(1);
                 }
                 if (generation == m_Generation)
                     m_Running = false;

@@ -299,8 +299,7 @@ namespace VELNELIA
 				// list.
 				fileInfo = JsonMapper.ToObject<Dictionary<string, string>>(Config.GetOption(fileinfoKey));
 
-				// Offline is set only once every ping has failed: DLManager fails any uncached item
-				// added while the flag is up, such as the remote avatar requested during the ping.
+				offline = true;
 				int tryPingTimes = 0;
 				// One attempt plus up to three retries, four pings in all, with no delay between
 				// them.
@@ -320,7 +319,6 @@ namespace VELNELIA
 						tryPingTimes ++;
 						continue;
 					}
-					offline = true;
 					break;
 				}
 				

@@ -238,11 +238,11 @@ namespace VELNELIA
 					{
 						m_LastDis = distance;
 						m_ScrollRect.enabled = false;
-						// The earlier control state is saved when the pinch starts and restored if
-						// the touch is cancelled.
+						// The earlier control state is saved when the pinch starts and restored when
+						// a finger ends or is cancelled (the last two phases).
 						m_LastControlsCanCtrl = UControls.canCtrl;
 					}
-					if(t1.phase == TouchPhase.Canceled || t0.phase == TouchPhase.Canceled)
+					if(t1.phase >= TouchPhase.Ended || t0.phase >= TouchPhase.Ended)
 					{
 						m_ScrollRect.enabled = true;
                         UControls.canCtrl = m_LastControlsCanCtrl;
