@@ -15,7 +15,6 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string temporaryCachePath { get { return DataPath("cache"); } }
-        public static string persistentDataPath { get { return DataPath("persistent"); } }
 
         static string DataPath(string sub)
         {

@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
         protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(d => d.Equals(call)); }
         protected Delegate[] PrepareInvoke() { return m_Calls.ToArray(); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
     }
 
     [Serializable]

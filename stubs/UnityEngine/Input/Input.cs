@@ -133,7 +133,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(MouseKey(button)); }
         public static bool GetMouseButtonUp(int button) { return GetKeyUp(MouseKey(button)); }
         public static float GetAxis(string axisName) { float v; return s_Axes.TryGetValue(axisName, out v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         public static bool anyKey
         {

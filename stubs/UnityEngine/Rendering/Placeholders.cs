@@ -71,7 +71,6 @@ namespace UnityEngine
         public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
         public static float fogStartDistance { get; set; } = 0f;
         public static float fogEndDistance { get; set; } = 300f;
-        public static Color fogColor { get; set; } = Color.gray;
     }
 
     public partial class LightmapData

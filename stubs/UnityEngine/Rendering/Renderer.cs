@@ -12,8 +12,6 @@ namespace UnityEngine
         public bool isPartOfStaticBatch { get; internal set; }
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-        public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } set { SetMaterials(new[] { value }, false); } }
-        public Material[] sharedMaterials { get { return (Material[])m_Materials.Clone(); } set { SetMaterials(value, false); } }
         public Material material { get { return materials[0]; } set { SetMaterials(new[] { value }, false); } }
         public Material[] materials
         {

@@ -24,11 +24,6 @@ namespace UnityEngine
             m_Pixels[y * m_Width + x] = color;
             m_EncodedData = null;
         }
-        public Color GetPixel(int x, int y)
-        {
-            x = Mathf.Clamp(x, 0, m_Width - 1); y = Mathf.Clamp(y, 0, m_Height - 1);
-            return m_Pixels != null && m_Width > 0 && m_Height > 0 ? m_Pixels[y * m_Width + x] : new Color(0f, 0f, 0f, 0f);
-        }
         public void Apply() { m_Pixels = m_Pixels ?? new Color[m_Width * m_Height]; }
 
         public bool LoadImage(byte[] data)

@@ -78,14 +78,6 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() { return m_Toggles.Any(t => t.isOn); }
         public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t.isOn); }
 
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            try { foreach (var t in m_Toggles.ToArray()) t.Set(false, sendCallback); }
-            finally { m_AllowSwitchOff = old; }
-        }
-
         // Without allowSwitchOff one member is always on: the first if none is, the first on if several are.
         void EnsureValidState()
         {

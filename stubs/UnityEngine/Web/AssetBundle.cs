@@ -161,7 +161,5 @@ namespace UnityEngine
         [SerializeField] string[] bundles = new string[0];
 
         AssetBundleManifest() { }
-
-        public string[] GetAllAssetBundles() { return (string[])bundles.Clone(); }
     }
 }

@@ -14,34 +14,6 @@ namespace UnityEngine
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint, IndentSize = 4, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }))
-                WriteObject(w, obj);
-            return Encoding.UTF8.GetString(ms.ToArray());
-        }
-
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (type == null) throw new ArgumentNullException(nameof(type));
-            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + "'.");
-            object obj = Activator.CreateInstance(type, true);
-            using (var doc = Parse(json)) Fill(doc.RootElement, obj, type);
-            return obj;
-        }
-
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
-            if (string.IsNullOrEmpty(json)) return;
-            using (var doc = Parse(json)) Fill(doc.RootElement, objectToOverwrite, objectToOverwrite.GetType());
-        }
-
         internal static void Overwrite(JsonElement e, object obj)
         {
             var type = obj.GetType();
@@ -56,12 +28,6 @@ namespace UnityEngine
                 if (prop != null && prop.CanWrite && prop.GetIndexParameters().Length == 0 && Read(p.Value, prop.PropertyType, prop.CanRead ? prop.GetValue(obj) : null, out var v)) prop.SetValue(obj, v);
                 else Debug.LogWarning("JsonUtility: " + type.Name + " has no serialized field or property '" + p.Name + "'");
             }
-        }
-
-        static JsonDocument Parse(string json)
-        {
-            try { return JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip }); }
-            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
 
         static bool IsEngineBase(Type t)
@@ -98,43 +64,6 @@ namespace UnityEngine
         }
 
         static Type ElementType(Type t) { return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0]; }
-
-        static void WriteObject(Utf8JsonWriter w, object obj)
-        {
-            var type = obj.GetType();
-            w.WriteStartObject();
-            if (type == typeof(Rect))
-                foreach (var p in new[] { "x", "y", "width", "height" }) { w.WritePropertyName(p); w.WriteNumberValue((float)type.GetProperty(p).GetValue(obj)); }
-            else
-                foreach (var f in SerializedFields(type)) { w.WritePropertyName(f.Name); WriteValue(w, f.GetValue(obj), f.FieldType); }
-            w.WriteEndObject();
-        }
-
-        static void WriteValue(Utf8JsonWriter w, object v, Type t)
-        {
-            if (t == typeof(string)) { w.WriteStringValue((string)v ?? ""); return; }
-            if (t.IsEnum) { w.WriteNumberValue(Convert.ToInt64(v)); return; }
-            if (t == typeof(bool)) { w.WriteBooleanValue((bool)v); return; }
-            if (t == typeof(float)) { WriteReal(w, (float)v); return; }
-            if (t == typeof(double)) { WriteReal(w, (double)v); return; }
-            if (t == typeof(char)) { w.WriteNumberValue((char)v); return; }
-            if (t == typeof(ulong)) { w.WriteNumberValue((ulong)v); return; }
-            if (t.IsPrimitive || t == typeof(decimal)) { w.WriteNumberValue(Convert.ToDecimal(v)); return; }
-            if (t.IsArray || t.IsGenericType)
-            {
-                w.WriteStartArray();
-                if (v != null) foreach (var e in (IEnumerable)v) WriteValue(w, e ?? Activator.CreateInstance(ElementType(t), true), ElementType(t));
-                w.WriteEndArray();
-                return;
-            }
-            WriteObject(w, v ?? Activator.CreateInstance(t, true));
-        }
-
-        static void WriteReal(Utf8JsonWriter w, double d)
-        {
-            if (double.IsNaN(d) || double.IsInfinity(d)) w.WriteRawValue(double.IsNaN(d) ? "NaN" : d > 0 ? "Infinity" : "-Infinity", true);
-            else w.WriteNumberValue(d);
-        }
 
         static void Fill(JsonElement e, object obj, Type type)
         {
