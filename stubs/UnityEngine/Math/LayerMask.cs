@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: LayerMask and the project's layer names.
+// Stand-in for the Unity engine: LayerMask.
 using System;
 
 namespace UnityEngine
