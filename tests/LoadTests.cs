@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -122,7 +121,7 @@ namespace Tests
             File.Move(outMesh, outMesh + ".away");
             try
             {
-                using (var server = new DataServer(0, root))
+                using (var server = new DataServer(root: root))
                 using (var s = new Session())
                 {
                     s.Send(server.LoadLine("1003"));
