@@ -61,8 +61,7 @@ namespace UnityEngine
     public partial class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        internal void Finish() { progress = 1f; isDone = true; }
+        internal void Finish() { isDone = true; }
     }
 
     public abstract partial class CustomYieldInstruction : IEnumerator

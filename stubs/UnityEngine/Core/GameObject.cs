@@ -25,7 +25,6 @@ namespace UnityEngine
         internal static void MarkAsPrefabAsset(GameObject root) { root.m_IsAsset = true; }
 
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get { return m_ActiveSelf; } }
@@ -78,30 +77,16 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() { var l = new List<T>(); Collect(this, l, false, true); return l.ToArray(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(this, l, !includeInactive, false, true); return l.Count > 0 ? l[0] : default(T); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { var l = new List<T>(); Collect(this, l, !includeInactive, false); return l.ToArray(); }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = m_Transform; t != null; t = t.m_Parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
 
-        static void Collect<T>(GameObject go, List<T> list, bool activeOnly, bool selfOnly, bool firstOnly = false)
+        static void Collect<T>(GameObject go, List<T> list, bool activeOnly, bool selfOnly)
         {
             if (activeOnly && !go.activeInHierarchy) return;
             foreach (var c in go.m_Components)
-                if (!c.m_Destroyed && c is T t) { list.Add(t); if (firstOnly) return; }
+                if (!c.m_Destroyed && c is T t) list.Add(t);
             if (selfOnly) return;
             foreach (var ch in go.m_Transform.m_Children.ToArray())
-            {
-                Collect(ch.gameObject, list, activeOnly, false, firstOnly);
-                if (firstOnly && list.Count > 0) return;
-            }
+                Collect(ch.gameObject, list, activeOnly, false);
         }
 
         public void SendMessage(string methodName) { SendMessage(methodName, null); }

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         readonly List<Delegate> m_Calls = new List<Delegate>();
 
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
-        protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(d => d.Equals(call)); }
         protected Delegate[] PrepareInvoke() { return m_Calls.ToArray(); }
     }
 
@@ -21,7 +20,6 @@ namespace UnityEngine.Events
     public partial class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke() { foreach (UnityAction a in PrepareInvoke()) a(); }
     }
 
@@ -29,7 +27,6 @@ namespace UnityEngine.Events
     public partial class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in PrepareInvoke()) a(arg0); }
     }
 }

@@ -85,7 +85,6 @@ namespace UnityEngine
             return s_Touches;
         }
         public static int touchCount { get { return CurrentTouches().Length; } }
-        public static Touch[] touches { get { return (Touch[])CurrentTouches().Clone(); } }
         public static Touch GetTouch(int index)
         {
             Touch[] t = CurrentTouches();
@@ -137,10 +136,6 @@ namespace UnityEngine
         public static bool anyKey
         {
             get { if (s_TouchMouse) return true; foreach (var b in s_Keys.Values) if (b.held) return true; return false; }
-        }
-        public static bool anyKeyDown
-        {
-            get { foreach (var k in s_Keys.Keys) if (GetKeyDown(k)) return true; return false; }
         }
     }
 }

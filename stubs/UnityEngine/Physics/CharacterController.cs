@@ -12,7 +12,6 @@ namespace UnityEngine
         public float height { get; set; } = 2f;
         public float radius { get; set; } = 0.5f;
         public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
 
         internal override Vector3 LocalCenter { get { return center; } }
@@ -22,8 +21,6 @@ namespace UnityEngine
         {
             Transform t = transform;
             t.position = t.position + motion;
-            float dt = Time.deltaTime;
-            velocity = dt > 0f ? motion / dt : Vector3.zero;
             isGrounded = false;
             collisionFlags = CollisionFlags.None;
             return collisionFlags;

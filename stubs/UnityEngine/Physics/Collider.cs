@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: colliders as oriented boxes (Collider/MeshCollider: the unit cube) or a sphere in their transform's space; a ray starting inside misses.
+// Stand-in for the Unity engine: colliders as oriented boxes (Collider/MeshCollider: the unit cube) in their transform's space; a ray starting inside misses.
 using System;
 
 namespace UnityEngine
@@ -18,20 +18,6 @@ namespace UnityEngine
             return s;
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Transform t = transform;
-                Vector3 s = WorldScale(t), c = Vector3.Scale(LocalCenter, s), e = Vector3.Scale(LocalSize, s) * 0.5f;
-                Quaternion r = t.rotation;
-                var b = new Bounds(t.position + r * c, Vector3.zero);
-                for (int i = 0; i < 8; i++)
-                    b.Encapsulate(t.position + r * (c + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
-                return b;
-            }
-        }
-
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
@@ -45,7 +31,6 @@ namespace UnityEngine
             hitInfo.distance = dist;
             hitInfo.point = ray.GetPoint(dist);
             hitInfo.normal = (r * n).normalized;
-            hitInfo.collider = this;
             return true;
         }
 
@@ -87,27 +72,5 @@ namespace UnityEngine
 
     public partial class MeshCollider : Collider
     {
-    }
-
-    public partial class SphereCollider : Collider
-    {
-        public Vector3 center { get; set; } = Vector3.zero;
-        public float radius { get; set; } = 0.5f;
-        internal override Vector3 LocalCenter { get { return center; } }
-        internal override Vector3 LocalSize { get { return Vector3.one * (radius * 2f); } }
-
-        internal override bool LocalHit(Vector3 o, Vector3 d, Vector3 scale, out float dist, out Vector3 normal)
-        {
-            dist = 0f; normal = Vector3.zero;
-            float r = radius * Math.Max(Math.Abs(scale.x), Math.Max(Math.Abs(scale.y), Math.Abs(scale.z)));
-            Vector3 c = Vector3.Scale(center, scale), oc = o - c;
-            float b = Vector3.Dot(oc, d), q = oc.sqrMagnitude - r * r;
-            if (q <= 0f) return false;
-            float disc = b * b - q;
-            if (disc < 0f || b > 0f) return false;
-            dist = -b - (float)Math.Sqrt(disc);
-            normal = (o + d * dist - c).normalized;
-            return true;
-        }
     }
 }

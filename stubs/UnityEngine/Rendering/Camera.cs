@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Camera (state and projection from its transform and the Screen size; nothing is rendered).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -39,27 +38,6 @@ namespace UnityEngine
         {
             get { if (m_Aspect > 0f) return m_Aspect; Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; }
             set { m_Aspect = value; }
-        }
-
-        bool Usable { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
-
-        public static Camera[] allCameras
-        {
-            get
-            {
-                var list = new List<Camera>();
-                foreach (var c in FindObjectsOfType<Camera>()) if (c.Usable) list.Add(c);
-                return list.ToArray();
-            }
-        }
-        public static Camera main
-        {
-            get
-            {
-                Camera[] all = allCameras;
-                foreach (var c in all) if (c.gameObject.tag == "MainCamera") return c;
-                return all.Length > 0 ? all[0] : null;
-            }
         }
 
         public Vector3 WorldToViewportPoint(Vector3 position)

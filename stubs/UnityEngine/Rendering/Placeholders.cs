@@ -2,10 +2,7 @@
 
 namespace UnityEngine
 {
-    public partial class Shader : Object
-    {
-        public static Shader Find(string name) { return new Shader { name = name }; }
-    }
+    public partial class Shader : Object { }
 
     public partial class Material : Object
     {
@@ -21,12 +18,11 @@ namespace UnityEngine
         Material m_Material;
         public Font() { }
         public Font(string name) { this.name = name; }
-        public int fontSize { get; private set; }
         public Material material { get { return m_Material ?? (m_Material = new Material((Shader)null) { name = "Font Material" }); } set { m_Material = value; } }
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) { return CreateDynamicFontFromOSFont(new[] { fontname }, size); }
         public static Font CreateDynamicFontFromOSFont(string[] fontnames, int size)
         {
-            return new Font(fontnames.Length > 0 ? fontnames[0] : "") { fontSize = size };
+            return new Font(fontnames.Length > 0 ? fontnames[0] : "");
         }
     }
 
@@ -87,9 +83,6 @@ namespace UnityEngine
 
     public static partial class StaticBatchingUtility
     {
-        public static void Combine(GameObject staticBatchRoot)
-        {
-            foreach (var r in staticBatchRoot.GetComponentsInChildren<MeshRenderer>(true)) r.isPartOfStaticBatch = true;
-        }
+        public static void Combine(GameObject staticBatchRoot) { }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
         Material[] m_Materials = new Material[0];
         bool m_Instanced;
 
-        public bool enabled { get; set; } = true;
-        public bool isPartOfStaticBatch { get; internal set; }
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
         public Material material { get { return materials[0]; } set { SetMaterials(new[] { value }, false); } }

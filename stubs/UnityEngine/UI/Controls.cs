@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Slider and ScrollRect as values with change events.
+// Stand-in for the Unity engine: Slider and ScrollRect as values; ScrollRect with its change event.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -7,24 +7,16 @@ namespace UnityEngine.UI
 {
     public partial class Slider : Selectable
     {
-        [Serializable] public partial class SliderEvent : UnityEvent<float> { }
-
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] float m_Value;
-        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
-
-        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
         public virtual float value
         {
             get { return m_Value; }
             set
             {
-                float v = Mathf.Clamp(value, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-                if (m_Value == v) return;
-                m_Value = v;
-                m_OnValueChanged.Invoke(v);
+                m_Value = Mathf.Clamp(value, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
             }
         }
     }

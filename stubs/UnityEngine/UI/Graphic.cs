@@ -17,7 +17,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_FontSize = 14;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 
         // Width of the widest line unwrapped, estimated from the font size: full-width characters take a whole
         // em, others about half of one.

@@ -44,7 +44,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class Button : Selectable, IPointerClickHandler
     {
         [Serializable] public partial class ButtonClickedEvent : UnityEvent { }
 
@@ -62,7 +62,5 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left) Press();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) { Press(); }
     }
 }

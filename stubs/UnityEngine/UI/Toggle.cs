@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Toggle (isOn, onValueChanged, flips on click/submit) and ToggleGroup (keeps one on).
+// Stand-in for the Unity engine: Toggle (isOn, onValueChanged, flips on click) and ToggleGroup (keeps one on).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public partial class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public partial class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable] public partial class ToggleEvent : UnityEvent<bool> { }
 
@@ -54,8 +54,6 @@ namespace UnityEngine.UI
         {
             if (eventData.button == PointerEventData.InputButton.Left) InternalToggle();
         }
-
-        public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
     }
 
     public partial class ToggleGroup : UIBehaviour
