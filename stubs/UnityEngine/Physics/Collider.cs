@@ -34,7 +34,7 @@ namespace UnityEngine
             return true;
         }
 
-        internal virtual bool LocalHit(Vector3 o, Vector3 d, Vector3 scale, out float dist, out Vector3 normal)
+        bool LocalHit(Vector3 o, Vector3 d, Vector3 scale, out float dist, out Vector3 normal)
         {
             dist = 0f; normal = Vector3.zero;
             Vector3 a = Vector3.Scale(LocalCenter - LocalSize * 0.5f, scale), b = Vector3.Scale(LocalCenter + LocalSize * 0.5f, scale);
