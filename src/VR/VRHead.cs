@@ -31,6 +31,7 @@ namespace VELNELIA.VALDEZO.VR
 				// keeps the value between 0 and 0.1.
 				m_EyeDistance = Mathf.Clamp(m_EyeDistance, 0f, 0.1f);
 				UpdateEyeDistance();
+				UpdateFocalDistance();
 			}
 		}
 
