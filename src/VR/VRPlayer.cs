@@ -239,6 +239,7 @@ namespace VELNELIA.VALDEZO.VR
             Vector3 v3_Pos;
             Vector3 v3_Angle;
             float f_Dis;
+            toEulerAngle = fromEulerAngle + new Vector3(Mathf.DeltaAngle(fromEulerAngle.x, toEulerAngle.x), Mathf.DeltaAngle(fromEulerAngle.y, toEulerAngle.y), Mathf.DeltaAngle(fromEulerAngle.z, toEulerAngle.z));
 
             // Exits only once Clamp01 reaches exactly 1, after about one second of frames; each
             // step adds deltaTime.
@@ -247,8 +248,8 @@ namespace VELNELIA.VALDEZO.VR
                 factor += Time.deltaTime / 1.0f;
                 factor = Mathf.Clamp01(factor);
                 v3_Pos = Vector3.Lerp(fromPos, toPos, factor);
-                // Euler angles are lerped component-wise, so from 350 to 10 degrees it turns the
-                // long way through 180.
+                // Each target angle was taken within 180 degrees of its start, so from 350 to 10
+                // degrees it turns the short way through 0.
                 v3_Angle = Vector3.Lerp(fromEulerAngle, toEulerAngle, factor);
                 f_Dis = Mathf.Lerp(fromDis, toDis, factor);
 
@@ -276,6 +277,7 @@ namespace VELNELIA.VALDEZO.VR
             Vector3 fromEulerAngle = mTrans.eulerAngles;
             float fromDis = vrControl.distance;
             float factor = 0;
+            toEulerAngle = fromEulerAngle + new Vector3(Mathf.DeltaAngle(fromEulerAngle.x, toEulerAngle.x), Mathf.DeltaAngle(fromEulerAngle.y, toEulerAngle.y), Mathf.DeltaAngle(fromEulerAngle.z, toEulerAngle.z));
 
             Vector3 v3_Pos;
             Vector3 v3_Angle;
