@@ -116,9 +116,9 @@ namespace VELNELIA.VALDEZO.VR
 
         public virtual void OnGazeTimeout()
         {
-            // An on toggle in a group that forbids switching off ignores the gaze; this also needs
-            // group to be set.
-            if (Value && !group.allowSwitchOff)
+            // An on toggle in a group that forbids switching off ignores the gaze; one in no group
+            // switches off.
+            if (Value && group && !group.allowSwitchOff)
             {
                 return;
             }
@@ -268,6 +268,8 @@ namespace VELNELIA.VALDEZO.VR
                 imageHover.gameObject.SetActive(false);
             }
 
+            elapsedTime = 0;
+            isReady = true;
             vrManager.vrPlayer.vrHeadUI.vrCrosshairs.UpdateProcessGaze(false, 0);
         }
 
