@@ -40,6 +40,7 @@ namespace VELNELIA.VALDEZO.VR
 
         public void Show()
         {
+            UCoroutine.Stop(mCoroutineShow);
             canvasGroup.alpha = 1f;
             gameObject.SetActive(true);
 

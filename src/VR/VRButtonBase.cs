@@ -20,7 +20,7 @@ namespace VELNELIA.VALDEZO.VR
         float elapsedTime;
 
         /// <summary>
-        /// Cleared on timeout so a held gaze fires once; set again on enter or exit.
+        /// Cleared on timeout so a held gaze fires once; set again on enter, exit or show.
         /// </summary>
         bool isReady = true;
 
@@ -207,6 +207,8 @@ namespace VELNELIA.VALDEZO.VR
                 imageDisable.gameObject.SetActive(false);
             }
 
+            elapsedTime = 0;
+            isReady = true;
             vrManager.vrPlayer.vrHeadUI.vrCrosshairs.UpdateProcessGaze(false, 0);
         }
 

@@ -145,6 +145,7 @@ namespace VELNELIA.VALDEZO.VR
 		{
 			m_MinDistance = minDisance;
 			m_MaxDistance = maxDistance;
+			distance = m_Distance;
 		}
 
 		public void ZoomInOrOut(bool isZoomIn)
