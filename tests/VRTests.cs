@@ -237,6 +237,46 @@ namespace Tests
                 Look(0, 90);
                 vr.s.Frames(20);
                 Assert.False(b2.Value);
+                // A toggle in no group, to the left, switches on and off.
+                var lone = Make<VRToggleRoomFloor>(p, vm, new Vector3(-5, 0, 0), t => t.duration = 0.2f);
+                Look(0, 270);
+                vr.s.Frames(20);
+                Assert.True(lone.Value);
+                Look(60, 0);
+                vr.s.Frames(2);
+                Look(0, 270);
+                vr.s.Frames(20);
+                Assert.False(lone.Value);
+            }
+        }
+
+        [Fact]
+        public void FlightsBetweenHeadingsAcrossNorthTurnTheShortWay()
+        {
+            using (var vr = new VR())
+            {
+                var vm = vr.vm;
+                var p = vm.vrPlayer;
+                var total = p.vr3DUIMain.vr3DUI_MainTotal;
+                total.toggleBuildingNumber = Make<VRToggleBuildNumbers>(total, vm, Vector3.zero, t => t.group = total.toggleGroupMainTotal);
+                // The overview faces 10 degrees, the room types 350.
+                Manager.main.defaultView.data.angleHA = 10;
+                Manager.main.roomType.view.data.angleHA = 350;
+                vr.Tap();
+                vr.s.Frames(80);
+                Assert.InRange(p.transform.eulerAngles.y, 9.9f, 10.1f);
+                vr.s.Send("SpeechManager Speech_RoomType");
+                vr.s.Frames(30);
+                float y = p.transform.eulerAngles.y;
+                Assert.True(y < 10.1f || y > 349.9f, y.ToString());
+                vr.s.Frames(50);
+                Assert.InRange(p.transform.eulerAngles.y, 349.9f, 350.1f);
+                vr.s.Send("SpeechManager Speech_Back");
+                vr.s.Frames(30);
+                y = p.transform.eulerAngles.y;
+                Assert.True(y < 10.1f || y > 349.9f, y.ToString());
+                vr.s.Frames(50);
+                Assert.InRange(p.transform.eulerAngles.y, 9.9f, 10.1f);
             }
         }
 
