@@ -86,7 +86,7 @@ namespace Tests
 
         // 6. Labels: each style gets its own UI label under the layer its mode and space name; it
         // shows and hides with its object; landscape keeps the label layer shown, portrait fades it
-        // out after 5 s.
+        // out after 5 s; landscape stops the sand table's turning, even after two portraits.
         [Fact]
         public void LabelsGetTheirStyleShowWithObjectAndLayerFades()
         {
@@ -129,6 +129,14 @@ namespace Tests
                     s.Frames(200);
                     Assert.Equal(1f, lm.canvasGroup.alpha);
                     Assert.True(Until(() => lm.canvasGroup.alpha == 0, 10), "the layer never fades");
+                    // A second portrait leaves one turning sand table, which landscape stops.
+                    s.Send("MessageReceiver Portrait");
+                    Assert.True(s.WaitFor("unityProtrait"));
+                    s.Send("MessageReceiver Landscape");
+                    Assert.True(s.WaitFor("unityLandscape"));
+                    float ha = Manager.main.controls.data.angleHA;
+                    s.Frames(10);
+                    Assert.Equal(ha, Manager.main.controls.data.angleHA);
                 });
             }
         }

@@ -58,10 +58,12 @@ namespace VELNELIA
             public UControlsSet defaultView { get { return m_DefaultView; } }
 
             /// <summary>
-            /// Cancels any pending touch watcher so that it cannot start a second rotation later.
+            /// Ends a rotation already running and cancels any pending touch watcher, so that only
+            /// one rotation runs and StopRotate can end it.
             /// </summary>
             public void StartRotate()
             {
+                UCoroutine.Stop(this.m_AutoRotateCor);
                 this.m_AutoRotateCor = UCoroutine.Start(this.AutoRotate());
                 UCoroutine.Stop(m_CheckRotateDirectionCor);
             }
