@@ -177,8 +177,8 @@ namespace Tests
             Assert.Throws<KeyNotFoundException>(() => LZW.Compress("中"));
         }
 
-        // RunOnUnity from another thread runs on the frame loop's thread at the next frame; RunAsync runs
-        // off it.
+        // RunOnUnity from another thread runs on the frame loop's thread at the next frame, or after its
+        // delay; RunAsync runs off it.
         [Fact]
         public void LoomRunsOnTheFrameLoopAndOnThePool()
         {
@@ -196,6 +196,15 @@ namespace Tests
                 Assert.Empty(ran);
                 EngineLoop.Step();
                 Assert.Equal(new[] { true }, ran);
+                // With a delay from another thread, it runs once the frame clock has passed it.
+                Exception thrown = null;
+                var delayer = new Thread(() => { try { Loom.RunOnUnity(() => ran.Add(true), 0.5f); } catch (Exception e) { thrown = e; } });
+                delayer.Start();
+                delayer.Join();
+                Assert.Null(thrown);
+                EngineLoop.Step();
+                Assert.Single(ran);
+                Assert.True(EngineLoop.RunUntil(() => ran.Count == 2, 5), "the delayed action never runs");
 
                 int asyncThread = 0;
                 Loom.RunAsync(() => asyncThread = Thread.CurrentThread.ManagedThreadId);

@@ -67,15 +67,19 @@ namespace VELNELIA
             /// <param name="action"></param>
             public static void RunOnUnity(Action action, float time)
             {
-                // Any nonzero delay goes to the delayed list; called at Time.time 10.0 with time
+                // Any nonzero delay goes to the delayed list at the next Update, since Time.time
+                // can be read on the main thread alone; added there at Time.time 10.0 with time
                 // 2.5, the item is due at 12.5 and runs at the first Update where Time.time is at
                 // least 12.5.
                 if (time != 0)
                 {
-                    lock (m_Instance.m_Delayed)
+                    RunOnUnity(() =>
                     {
-                        m_Instance.m_Delayed.Add(new DelayedQueueItem { time = Time.time + time, action = action });
-                    }
+                        lock (m_Instance.m_Delayed)
+                        {
+                            m_Instance.m_Delayed.Add(new DelayedQueueItem { time = Time.time + time, action = action });
+                        }
+                    });
                 }
                 else
                 {
