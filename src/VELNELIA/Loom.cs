@@ -22,8 +22,8 @@ namespace VELNELIA
             /// </summary>
             private const int maxThreads = 8;
             /// <summary>
-            /// Changed only through Interlocked: incremented by RunAsync and decremented by
-            /// RunAction.
+            /// Changed only through Interlocked: incremented by RunAsync, which gives the slot back
+            /// while all are taken, and decremented by RunAction.
             /// </summary>
             static int m_NumThreads;
 
@@ -103,12 +103,13 @@ namespace VELNELIA
             public static Thread RunAsync(Action action)
             {
                 // Blocks the caller, sleeping one millisecond at a time, while eight items are
-                // already running.
-                while (m_NumThreads >= maxThreads)
+                // already running; the slot is taken and checked in one step, so callers on
+                // several threads cannot all pass at once.
+                while (Interlocked.Increment(ref m_NumThreads) > maxThreads)
                 {
+                    Interlocked.Decrement(ref m_NumThreads);
                     Thread.Sleep(1);
                 }
-                Interlocked.Increment(ref m_NumThreads);
                 ThreadPool.QueueUserWorkItem(RunAction, action);
                 // The result is always null; no thread handle is given back.
                 return null;
