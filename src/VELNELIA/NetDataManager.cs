@@ -72,7 +72,9 @@ namespace VELNELIA
 			public static IEnumerator Load(string id)
 			{
 				yield return UCoroutine.Start(LoadData(id));
-				yield return UCoroutine.Start(LoadMain(id));
+				// A file-info failure with no offline copy has already ended the load with its error.
+				if (!isDone)
+					yield return UCoroutine.Start(LoadMain(id));
 			}
 
 			static IEnumerator LoadMain(string id)
@@ -239,11 +241,13 @@ namespace VELNELIA
 					form.AddField ("projectId", id);
 					www = new UWWW (Config.url + "unity3d/loadModeInfo.action", form);
 					Debug.Log ("开始下载户型数据");
+					// Outside remote mode the main bundle's progress runs beside this, so progress
+					// only rises here.
 					while (www.isDone == false) {
-						progress = 0.03f + 0.03f * www.progress;
+						progress = Mathf.Max(progress, 0.03f + 0.03f * www.progress);
 						yield return new WaitForEndOfFrame ();
 					}
-					progress = 0.06f;
+					progress = Mathf.Max(progress, 0.06f);
 					if (!string.IsNullOrEmpty (www.error)) {
 						Debug.LogError ("下载户型数据出错:" + www.error);
 						yield return new WaitForSeconds (1);
