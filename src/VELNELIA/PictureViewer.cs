@@ -356,8 +356,9 @@ namespace VELNELIA
 					closeEvent();
 				}
                 // Stops any running download or fade-in so it does not touch a viewer being
-                // destroyed.
+                // destroyed, and Update's zoom so it does not hold the scale the close shrinks.
                 UCoroutine.Stop(m_OpenCor);
+                enabled = false;
 				UCoroutine.Start(Internal_Close());
 			}
 
@@ -382,7 +383,9 @@ namespace VELNELIA
                     }
                     yield return new WaitForEndOfFrame();
 				}
-				// Frees the shown texture before the viewer object is destroyed.
+				// Frees the shown texture, no longer referenced, before the viewer object is destroyed
+				// (the image may be gone already, like the fade's objects above).
+				if (m_Image != null) m_Image.texture = null;
 				AsyncOperation op = Resources.UnloadUnusedAssets();
 				yield return op;
                 try
