@@ -59,12 +59,14 @@ namespace VELNELIA.VALDEZO.Internal {
 		}
 		/// <summary>
 		/// The activity must declare a method with this exact name that takes as many arguments as
-		/// are passed. The activity is looked up again on every call.
+		/// are passed. The activity is looked up again on every call, and both wrappers are
+		/// released after it.
 		/// </summary>
 		private static void Method(string name, params object[] args) {
-			var c_unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			var c_currentActivity = c_unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
-			c_currentActivity.Call(name, args);
+			using (var c_unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (var c_currentActivity = c_unityPlayer.GetStatic<AndroidJavaObject>("currentActivity")) {
+				c_currentActivity.Call(name, args);
+			}
 		}
 	}
 }

@@ -5,7 +5,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public partial class AndroidJavaObject
+    public partial class AndroidJavaObject : IDisposable
     {
         readonly object m_Target;
 
@@ -24,6 +24,9 @@ namespace UnityEngine
                 }
             throw new MissingMethodException(m_Target.GetType().FullName, methodName + " with " + args.Length + " argument(s)");
         }
+
+        // The engine releases the Java reference here; the wrapped .NET object needs nothing.
+        public void Dispose() { }
 
     }
 
