@@ -22,8 +22,8 @@ namespace VELNELIA
             /// </summary>
             private const int maxThreads = 8;
             /// <summary>
-            /// Changed only through Interlocked: incremented by RunAsync and decremented by
-            /// RunAction.
+            /// Changed only through Interlocked: incremented by RunAsync, which gives the slot back
+            /// while all are taken, and decremented by RunAction.
             /// </summary>
             static int m_NumThreads;
 
@@ -67,15 +67,19 @@ namespace VELNELIA
             /// <param name="action"></param>
             public static void RunOnUnity(Action action, float time)
             {
-                // Any nonzero delay goes to the delayed list; called at Time.time 10.0 with time
+                // Any nonzero delay goes to the delayed list at the next Update, since Time.time
+                // can be read on the main thread alone; added there at Time.time 10.0 with time
                 // 2.5, the item is due at 12.5 and runs at the first Update where Time.time is at
                 // least 12.5.
                 if (time != 0)
                 {
-                    lock (m_Instance.m_Delayed)
+                    RunOnUnity(() =>
                     {
-                        m_Instance.m_Delayed.Add(new DelayedQueueItem { time = Time.time + time, action = action });
-                    }
+                        lock (m_Instance.m_Delayed)
+                        {
+                            m_Instance.m_Delayed.Add(new DelayedQueueItem { time = Time.time + time, action = action });
+                        }
+                    });
                 }
                 else
                 {
@@ -99,12 +103,13 @@ namespace VELNELIA
             public static Thread RunAsync(Action action)
             {
                 // Blocks the caller, sleeping one millisecond at a time, while eight items are
-                // already running.
-                while (m_NumThreads >= maxThreads)
+                // already running; the slot is taken and checked in one step, so callers on
+                // several threads cannot all pass at once.
+                while (Interlocked.Increment(ref m_NumThreads) > maxThreads)
                 {
+                    Interlocked.Decrement(ref m_NumThreads);
                     Thread.Sleep(1);
                 }
-                Interlocked.Increment(ref m_NumThreads);
                 ThreadPool.QueueUserWorkItem(RunAction, action);
                 // The result is always null; no thread handle is given back.
                 return null;
