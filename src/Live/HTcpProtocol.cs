@@ -70,6 +70,8 @@ namespace VELNELIA.VALDEZO.Live
 
         private int stanLength = 0;             //标准数据包的长度，跟客户端的头部约定配合
 
+        private int halfLength = 0;             //接收缓存中已有的半包字节数
+
         private bool useCrossCall = false;      //是否跨线程调用，通常为true.
 
         private Queue<byte[]> receQueueData = new Queue<byte[]>();  //接受到的数据队列；(标准数据包队列)
@@ -208,7 +210,7 @@ namespace VELNELIA.VALDEZO.Live
             mSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             try
             {
-                if (tcpEndPoint == null) tcpEndPoint = new IPEndPoint(IPAddress.Parse(host), port);
+                if (tcpEndPoint == null) tcpEndPoint = new IPEndPoint(Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == AddressFamily.InterNetwork), port);
                 //BeginConnect()使用异步的方式进行net连接。
                 IAsyncResult result = mSocket.BeginConnect(host, port, new AsyncCallback(OnConnectResult), mSocket);
                 //连接超时（3s），中断连接
@@ -273,7 +275,7 @@ namespace VELNELIA.VALDEZO.Live
                     UDebug.Log(printHead + "成功连接！");
                     stage = State.Connected;
 
-                    if (operationRoomCom.Length > 0)
+                    if (operationRoomCom != null && operationRoomCom.Length > 0)
                     {
                         //发送操作室指令，从服务器端获取时间戳数据
                         SendMessage(operationRoomCom);
@@ -379,7 +381,16 @@ namespace VELNELIA.VALDEZO.Live
 
             byte[] totalBytes = result.AsyncState as byte[];//转化为字节数组
 
-            int length = mSocket.EndSend(result);
+            int length;
+            try
+            {
+                length = mSocket.EndSend(result);
+            }
+            catch (Exception ex)
+            {
+                UDebug.LogError(printHead + ex.Message + ":OnSend->EndSend");
+                return;
+            }
 
             //更新时间
             lastSendTime = DateTime.Now;
@@ -413,6 +424,7 @@ namespace VELNELIA.VALDEZO.Live
             if (mSocket != null && mSocket.Connected)
             {
                 stage = State.Connected;
+                halfLength = 0;
                 try
                 {
                     mSocket.BeginReceive(receBytes, 0, receBytes.Length, SocketFlags.None, new AsyncCallback(OnReceive), mSocket);
@@ -461,6 +473,10 @@ namespace VELNELIA.VALDEZO.Live
             }
             if (len > 0)
             {
+                //接上缓存中已有的半包
+                int half = halfLength;
+                len += half;
+                halfLength = 0;
                 if (len == stanLength)
                 {
                     UDebug.Log(printHead + "收到有效数据:" + len);
@@ -486,7 +502,7 @@ namespace VELNELIA.VALDEZO.Live
                         }
                     }
                 }
-                else if (len == 12 || len == 8 || len == 30 || len == 36)
+                else if (half == 0 && (len == 12 || len == 8 || len == 30 || len == 36))
                 {
                     if (feedback != null)
                     {
@@ -524,6 +540,11 @@ namespace VELNELIA.VALDEZO.Live
                             UDebug.LogError(printHead + "数据包长度无效");
                         }
                     }
+                    else
+                    {
+                        //标准包被拆开：留在缓存中，继续接收余下的部分
+                        halfLength = len;
+                    }
                 }
 
                 //继续接收数据
@@ -533,7 +554,7 @@ namespace VELNELIA.VALDEZO.Live
                 }
                 try
                 {
-                    mSocket.BeginReceive(receBytes, 0, receBytes.Length, SocketFlags.None, new AsyncCallback(OnReceive), mSocket);
+                    mSocket.BeginReceive(receBytes, halfLength, receBytes.Length - halfLength, SocketFlags.None, new AsyncCallback(OnReceive), mSocket);
                 }
                 catch (Exception ex)
                 {
@@ -544,6 +565,15 @@ namespace VELNELIA.VALDEZO.Live
             else
             {
                 UDebug.Log(printHead + "服务器返回数据长度异常：" + len);
+                //服务器正常断开（收到0字节）：关闭并转发“网络断开”
+                if (this.stage != State.NotConnected)
+                {
+                    this.CloseSocket();
+                    if (feedback != null)
+                    {
+                        feedback(networkBroken, networkBroken.Length);
+                    }
+                }
             }
 
         }
