@@ -141,7 +141,7 @@ namespace VELNELIA.VALDEZO
         public SocketState Connect()
         {
             SocketState state = new SocketState(this);
-            m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            m_Socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
             //解析服务器IP
             IPAddress serverIP = null;
             // Any letter in the address makes it a host name, resolved through DNS using the first
@@ -169,8 +169,8 @@ namespace VELNELIA.VALDEZO
                     if (!isSuccess)
                     {
                         Close();
-                        state.isDone = true;
                         state.error = "Time Out!";
+                        state.isDone = true;
                     }
                 });
             }
@@ -187,7 +187,7 @@ namespace VELNELIA.VALDEZO
         {
             SendState state = new SendState(bytes, this);
             // A dropped socket fails at once with "Disconnect" instead of starting a send.
-            if (!m_Socket.Connected)
+            if (m_Socket == null || !m_Socket.Connected)
             {
                 Close();
                 state.isDone = true;
@@ -205,8 +205,8 @@ namespace VELNELIA.VALDEZO
                     if (!isSuccess)
                     {
                         Close();
-                        state.isDone = true;
                         state.error = "Time Out!";
+                        state.isDone = true;
                     }
                 });
             }
@@ -320,8 +320,8 @@ namespace VELNELIA.VALDEZO
             byte[] bytes = sendState.bytes;
             try
             {
-                // If only part of the buffer went out, the rest goes out as a new Send: with 100
-                // bytes and 60 accepted, a 40-byte array is copied from offset 60.
+                // If only part of the buffer went out, the rest goes out with the same state: with
+                // 100 bytes and 60 accepted, a 40-byte array is copied from offset 60.
                 int length = m_Socket.EndSend(result);
                 if (length != bytes.Length)
                 {
@@ -330,7 +330,8 @@ namespace VELNELIA.VALDEZO
                         //剩余字节的字节数组
                         byte[] leftbytes = new byte[bytes.Length - length];
                         Array.Copy(bytes, length, leftbytes, 0, leftbytes.Length);
-                        sendState.CopyForm((SendState)Send(leftbytes));
+                        sendState.bytes = leftbytes;
+                        m_Socket.BeginSend(leftbytes, 0, leftbytes.Length, SocketFlags.None, new AsyncCallback(SendCallback), sendState);
                     }
                     catch (Exception ex)
                     {
@@ -357,9 +358,14 @@ namespace VELNELIA.VALDEZO
         public void Close()
         {
             // The m_Connected guard lets Close run once per connection, so later calls from
-            // callbacks, watchdogs and the receive loop return at once.
+            // callbacks, watchdogs and the receive loop return at once. A connect that failed has
+            // no connection to end, so only its socket is closed.
             if (!m_Connected)
+            {
+                if (m_Socket != null)
+                    m_Socket.Close();
                 return;
+            }
             m_Connected = false;
             // onClose fires before the events are cleared, and then both are emptied, so nothing
             // from this connection is called again.
