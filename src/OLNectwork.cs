@@ -187,15 +187,19 @@ namespace VELNELIA.VALDEZO
             onReceiveString = null;
             remoteState = null;
             instance = null;
+            Manager.endLoadEvent -= Check_Ready;
             Manager.closeRemoteEvent -= Close;
         }
 
         IEnumerator Internal_Send(string type, object obj)
         {
-            // With no live socket this waits on ExceptionMsg, which never finishes, so the frame
-            // below is never built.
+            // With no live socket this shows the disconnect dialog (or, while one is already up,
+            // nothing) and the frame below is never built.
             if (m_SocketClient == null || !m_SocketClient.connected)
+            {
                 yield return UCoroutine.Start(ExceptionMsg("连接已断开,请挂断.", CloseRemoteState.ExceptionHangUp));
+                yield break;
+            }
 
             // Null data or an unknown code leaves the payload empty, so a header-only frame is
             // still sent; "999" always goes out this way.
