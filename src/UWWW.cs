@@ -253,6 +253,7 @@ namespace VELNELIA.VALDEZO
                     }
                 }
                 yield return new WaitForSeconds(errorWaitTime);
+                m_WWW.Dispose();
                 m_WWW = new WWW(m_URL, m_PostData, m_Headers);
                 goto Retry;
             }
