@@ -244,6 +244,30 @@ namespace Tests
             }
         }
 
+        // A consultant who hangs up while the project is still loading: once it has loaded, no dialog
+        // about the closed link.
+        [Fact]
+        public void ConsultantHangingUpWhileLoadingGetsNoDialogAfterTheLoad()
+        {
+            using (var ds = new DataServer())
+            using (var relay = new Relay())
+            using (var viewer = new Raw(relay.port))
+            using (var s = LiveSession())
+            {
+                viewer.Send("1002" + Room + "0000003001");
+                Assert.Equal("90001002", viewer.ReadText());
+                bool hungUp = false;
+                OLNectwork.remoteState += m => { if (!hungUp && m.StartsWith("加载电子沙盘中")) { hungUp = true; s.Send("MessageReceiver CloseRemote 0"); } };
+                s.Send(Load(ds, relay.port, "2001", "0", "3001"));
+                Assert.Equal(Body("0000002001", "998", "2.1"), viewer.ReadText());
+                viewer.Send(Body("0000003001", "998", "2.1"));
+                Assert.True(s.WaitFor("unityCloseRemote", 30), "not closed");
+                Assert.True(s.WaitFor("unityLoadDone", 60), "not loaded");
+                s.Frames(30);
+                Assert.DoesNotContain(s.activity.calls, c => c.StartsWith("unityDisplayDialog"));
+            }
+        }
+
         // A viewer whose consultant never answers, answers an older version, never gets ready, or
         // whose relay is not there: the dialog the code shows, then OK closes with the code's state.
         [Theory]
@@ -350,11 +374,34 @@ namespace Tests
                 }
                 Assert.True(closed.Wait(5000), "close not reported");
                 Assert.False(client.connected);
+                // A send once the close is over fails with Disconnect.
+                Thread.Sleep(200);
+                var late = client.Send(Encoding.UTF8.GetBytes("000002hi"));
+                Assert.True(late.isDone);
+                Assert.Equal("Disconnect", late.error);
 
                 // Nothing listening: the connect fails with an error.
                 var refused = new SocketClient("127.0.0.1", DataServer.FreePort(), b => { }).Connect();
                 Assert.True(SpinWait.SpinUntil(() => refused.isDone, 6000));
                 Assert.NotEqual(string.Empty, refused.error);
+            }
+            finally { listener.Stop(); }
+        }
+
+        // A relay at an IPv6 address is reached.
+        [Fact]
+        public void SocketClientConnectsToAnIPv6Address()
+        {
+            var listener = new TcpListener(IPAddress.IPv6Loopback, 0);
+            listener.Start();
+            try
+            {
+                var client = new SocketClient("::1", ((IPEndPoint)listener.LocalEndpoint).Port, b => { });
+                var state = client.Connect();
+                Assert.True(SpinWait.SpinUntil(() => state.isDone, 6000));
+                Assert.Equal(string.Empty, state.error);
+                Assert.True(client.connected);
+                client.Close();
             }
             finally { listener.Stop(); }
         }
@@ -426,6 +473,30 @@ namespace Tests
                     Assert.True(EngineLoop.RunUntil(() => onUnity.Count == 1, 5));
                     Assert.Equal("packet-3rd", onUnity[0]);
                 }
+
+                // With no operation-room command the connect still starts receiving, a packet split
+                // across two reads is joined, and the peer's close is reported as the network broken.
+                tcp.CloseSocket(true);
+                tcp.UseCrossCall = false;
+                tcp.OperationRoomCom = null;
+                tcp.StanLength = 10;
+                tcp.ReceQueueData.Clear();
+                tcp.Connect("127.0.0.1", port);
+                using (var peer = listener.AcceptTcpClient())
+                {
+                    var stream = peer.GetStream();
+                    Assert.True(SpinWait.SpinUntil(() => tcp.IsConnected, 5000));
+                    foreach (var p in new[] { "pack", "et-one" })
+                    {
+                        stream.Write(Encoding.UTF8.GetBytes(p), 0, p.Length);
+                        Thread.Sleep(100);
+                    }
+                    Assert.True(SpinWait.SpinUntil(() => tcp.ReceQueueData.Count == 1, 5000), "split packet lost");
+                    Assert.Equal("packet-one", Encoding.UTF8.GetString(tcp.ReceQueueData.Peek()));
+                }
+                Assert.True(feedback.TryTake(out var broken, 5000), "close not reported");
+                Assert.Equal("10091000", broken);
+                Assert.False(tcp.IsConnected);
             }
             finally
             {
