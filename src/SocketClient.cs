@@ -34,18 +34,6 @@ namespace VELNELIA.VALDEZO
             {
                 this.bytes = bytes;
             }
-
-            /// <summary>
-            /// Copies another send's fields into this one, so a resent remainder's state lands on
-            /// the object the caller holds.
-            /// </summary>
-            public void CopyForm(SendState state)
-            {
-                bytes = state.bytes;
-                client = state.client;
-                isDone = state.isDone;
-                error = state.error;
-            }
         }
 
         /// <summary>

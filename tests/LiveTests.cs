@@ -200,6 +200,17 @@ namespace Tests
             }
         }
 
+        // A raw viewer in the room, and the consultant's load up to the viewer's side of the version
+        // handshake.
+        static void ConsultantLoads(DataServer ds, Relay relay, Raw viewer, Session s)
+        {
+            viewer.Send("1002" + Room + "0000003001");
+            Assert.Equal("90001002", viewer.ReadText());
+            s.Send(Load(ds, relay.port, "2001", "0", "3001"));
+            Assert.Equal(Body("0000002001", "998", "2.1"), viewer.ReadText());
+            viewer.Send(Body("0000003001", "998", "2.1"));
+        }
+
         [Fact]
         public void ConsultantSendsItsCameraAndItsEndButtonClosesTheSession()
         {
@@ -208,12 +219,8 @@ namespace Tests
             using (var viewer = new Raw(relay.port))
             using (var s = LiveSession())
             {
-                viewer.Send("1002" + Room + "0000003001");
-                Assert.Equal("90001002", viewer.ReadText());
-                s.Send(Load(ds, relay.port, "2001", "0", "3001"));
-                // The viewer's side of the handshake: the version, then ready once the consultant asks.
-                Assert.Equal(Body("0000002001", "998", "2.1"), viewer.ReadText());
-                viewer.Send(Body("0000003001", "998", "2.1"));
+                ConsultantLoads(ds, relay, viewer, s);
+                // Then ready once the consultant asks.
                 string got;
                 while ((got = viewer.ReadText()) != Body("0000002001", "999", "")) Assert.Equal(Body("0000002001", "998", "2.1"), got);
                 viewer.Send(Body("0000003001", "999", ""));
@@ -254,13 +261,9 @@ namespace Tests
             using (var viewer = new Raw(relay.port))
             using (var s = LiveSession())
             {
-                viewer.Send("1002" + Room + "0000003001");
-                Assert.Equal("90001002", viewer.ReadText());
                 bool hungUp = false;
                 OLNectwork.remoteState += m => { if (!hungUp && m.StartsWith("加载电子沙盘中")) { hungUp = true; s.Send("MessageReceiver CloseRemote 0"); } };
-                s.Send(Load(ds, relay.port, "2001", "0", "3001"));
-                Assert.Equal(Body("0000002001", "998", "2.1"), viewer.ReadText());
-                viewer.Send(Body("0000003001", "998", "2.1"));
+                ConsultantLoads(ds, relay, viewer, s);
                 Assert.True(s.WaitFor("unityCloseRemote", 30), "not closed");
                 Assert.True(s.WaitFor("unityLoadDone", 60), "not loaded");
                 s.Frames(30);
