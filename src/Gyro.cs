@@ -19,9 +19,9 @@ namespace VELNELIA.VALDEZO {
                 // The recenter takes effect from the next read, since this read already used the
                 // old base.
                 if (m_Recenter) {
-                    // Recentering restores the fixed -90° X base set in Init, not the current
-                    // device pose.
-                    m_InitialRotation = Quaternion.Euler(new Vector3(-90, 0, 0));
+                    // Recentering turns the base by the current heading, so the direction the
+                    // device faces now becomes straight ahead; the tilt of the base stays level.
+                    m_InitialRotation = m_InitialRotation * Quaternion.Euler(new Vector3(0, ret.eulerAngles.y, 0));
                     m_Recenter = false;
                 }
 
