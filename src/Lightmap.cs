@@ -126,12 +126,8 @@ namespace VELNELIA.VALDEZO
             renderer.lightmapIndex = count;
             renderer.lightmapScaleOffset = scaleOffset;
 
-            // m_Index is fixed on the first enable and kept on later enables, so the counter key
-            // does not move once set.
-            if (m_Index == -1)
-            {
-                m_Index = count;
-            }
+            // m_Index follows the slot taken on each enable, so the counter key is the slot in use.
+            m_Index = count;
 
             if (m_Dic.ContainsKey(m_Index))
             {
@@ -153,8 +149,7 @@ namespace VELNELIA.VALDEZO
             // Any exception while freeing the slot is caught and ignored.
             try
             {
-                // The counter is keyed by m_Index, but the slot cleared is the renderer's current
-                // lightmapIndex.
+                // The counter is keyed by m_Index, the slot the renderer's lightmapIndex holds.
                 if (m_Dic.ContainsKey(m_Index))
                 {
                     m_Dic[m_Index]--;
@@ -181,12 +176,16 @@ namespace VELNELIA.VALDEZO
         /// <param name="data"></param>
         public void SetLightmapData(Vector4 scaleOffset, LightmapData data)
         {
+            // An enabled component gives up its old slot first and takes the new one at once; a
+            // disabled one takes it on its next enable.
+            bool active = enabled && gameObject.activeInHierarchy;
+            if (active) OnDisable();
             this.m_ScaleOffset = scaleOffset;
             this.m_Far = data.lightmapFar;
             this.m_Near = data.lightmapNear;
-            // Resetting to -1 makes OnEnable pick a slot again for the new textures.
+            // No slot is held until OnEnable takes one for the new textures.
             this.m_Index = -1;
-            OnEnable();
+            if (active) OnEnable();
         }
 
         /// <summary>
@@ -197,11 +196,13 @@ namespace VELNELIA.VALDEZO
         /// <param name="near"></param>
         public void SetLightmapData(Vector4 scaleOffset, Texture2D far, Texture2D near)
         {
+            bool active = enabled && gameObject.activeInHierarchy;
+            if (active) OnDisable();
             this.m_Far = far;
             this.m_Near = near;
             this.m_ScaleOffset = scaleOffset;
             this.m_Index = -1;
-            OnEnable();
+            if (active) OnEnable();
         }
     }
 }
