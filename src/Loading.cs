@@ -63,6 +63,7 @@ namespace VELNELIA.VALDEZO
             UControls.canCtrl = false;
             m_IsLoading = true;
 
+        run:
             //开始载入事件
             if (loadStartEvent != null)
             {
@@ -84,16 +85,21 @@ namespace VELNELIA.VALDEZO
                 yield return UCoroutine.Start(UTools.Execute(loadEndEvent));
             }
 
-            // Steps added during loadEndEvent trigger a nested run, which finishes before cleanup
-            // continues here.
+            // Steps added during loadEndEvent, or while unused assets unload, are run by this same
+            // run from its start event, before the flag clears and controls unlock.
             if (m_List.Count > 0)
             {
-                yield return UCoroutine.Start(Internal_Load());
+                goto run;
             }
 
             AsyncOperation ao = Resources.UnloadUnusedAssets();
 
             yield return ao;
+
+            if (m_List.Count > 0)
+            {
+                goto run;
+            }
 
             // The forced GC runs after unused assets have been unloaded.
             System.GC.Collect();
