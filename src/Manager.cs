@@ -804,8 +804,8 @@ namespace VELNELIA.VALDEZO
 
         IEnumerator Start()
         {
-            // Only the first Manager becomes the instance; a duplicate removes itself at Start,
-            // and LateUpdate catches one that shows up later.
+            // Only the first Manager becomes the instance; a duplicate removes itself at Start and
+            // loads no scene, and LateUpdate catches one that shows up later.
             if (instance != this)
             {
                 if (instance == null)
@@ -814,6 +814,7 @@ namespace VELNELIA.VALDEZO
                 {
                     Destroy(this);
                     UDebug.LogWarning(string.Format("{0}.MMannager be destroyed,because MMannager has been added on {1}(GameObject).", name, instance.name));
+                    yield break;
                 }
             }
 
@@ -840,9 +841,10 @@ namespace VELNELIA.VALDEZO
 
         void OnDestroy()
         {
-            // The static instance is cleared when this object goes, so a later Manager can
-            // register.
-            instance = null;
+            // The static instance is cleared when the registered Manager goes, so a later Manager
+            // can register; a destroyed duplicate leaves it alone.
+            if (instance == this)
+                instance = null;
         }
     }
 }
