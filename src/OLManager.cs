@@ -103,7 +103,7 @@ namespace VELNELIA.VALDEZO
                     {
                         // Keys typed while a UI element has focus, such as text input, are not
                         // sent as camera movement.
-                        if (Event.current == null || EventSystem.current.currentSelectedGameObject == null)
+                        if (EventSystem.current == null || EventSystem.current.currentSelectedGameObject == null)
                         {
                             keyUp = true;
                             data.csd.Update(Manager.activeRoom.controls);
@@ -128,7 +128,7 @@ namespace VELNELIA.VALDEZO
                 {
                     if (Input.anyKey)
                     {
-                        if (Event.current == null || EventSystem.current.currentSelectedGameObject == null)
+                        if (EventSystem.current == null || EventSystem.current.currentSelectedGameObject == null)
                         {
                             keyUp = true;
                             data.csd.Update(Manager.main.controls);
