@@ -17,7 +17,9 @@ namespace VELNELIA.VALDEZO
         }
         public RoomGroup(RoomGroup roomGroup) : base(roomGroup)
         {
-            this.Add(RoomFloor.F1, null);
+            // A copy keeps the F1 room it was given; F1 is added only where the source has none.
+            if (!this.ContainsKey(RoomFloor.F1))
+                this.Add(RoomFloor.F1, null);
         }
 
         public UDictionary<string, GameObject> typeBox { get { return m_TypeBox; } }
