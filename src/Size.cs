@@ -180,8 +180,7 @@ namespace VELNELIA.VALDEZO
         }
 
         /// <summary>
-        /// Takes this Size out of the shared list and destroys the label components built in
-        /// Refresh.
+        /// Takes this Size out of the shared list and destroys the label objects built in Refresh.
         /// </summary>
         private void OnDisable()
         {
@@ -189,11 +188,11 @@ namespace VELNELIA.VALDEZO
                 list.Remove(this);
             if (m_TextMeshBack != null)
             {
-                DestroyImmediate(m_TextMeshBack);
+                DestroyImmediate(m_TextMeshBack.gameObject);
             }
             if (m_TextMeshFront != null)
             {
-                DestroyImmediate(m_TextMeshFront);
+                DestroyImmediate(m_TextMeshFront.gameObject);
             }
         }
 
