@@ -7,6 +7,7 @@ namespace VELNELIA.VALDEZO {
 	public sealed class UCoroutine {
 
 		bool m_IsRunning;
+		Coroutine m_Cor;
 
 		/// <summary>
 		/// Every routine started through Start is tracked here so StopAll can stop it.
@@ -49,7 +50,9 @@ namespace VELNELIA.VALDEZO {
         /// <summary>
         /// 协同操作是否正在运行
         /// </summary>
-        public bool isRunning { get { return m_IsRunning; } }
+        // A loop that Stop or StopAll has halted is no longer tracked, so it does not count as
+        // running; m_Cor is null only while a new loop takes its first step.
+        public bool isRunning { get { return m_IsRunning && (m_Cor == null || m_CorList.Contains(m_Cor)); } }
 
         /// <summary>
         /// 当前协同
@@ -63,7 +66,8 @@ namespace VELNELIA.VALDEZO {
         public void Add(CoroutineCallback routine) {
             m_List.Add(routine);
             if (!isRunning) {
-                Start(Update());
+                m_Cor = null;
+                m_Cor = Start(Update());
             }
         }
 
@@ -78,7 +82,8 @@ namespace VELNELIA.VALDEZO {
             }
             m_List.Insert(0, routine);
             if (!isRunning) {
-                Start(Update());
+                m_Cor = null;
+                m_Cor = Start(Update());
             }
         }
 
