@@ -12,8 +12,8 @@ namespace VELNELIA.VALDEZO {
             // 基本256个单字节字符
             Dictionary<string, int> dictionary = new Dictionary<string, int>();
 
-            // Codes 0..255 start as single chars. Chars above 255 are not in the table and throw
-            // in the lookup below.
+            // Codes 0..255 start as single chars. The text is read as its UTF-8 bytes, so every
+            // character, Chinese too, is made of these codes.
             for (int i = 0; i < 256; i++) {
                 dictionary.Add(((char)i).ToString(), i);
             }
@@ -23,7 +23,7 @@ namespace VELNELIA.VALDEZO {
             string temp = string.Empty;
             List<int> compressed = new List<int>();
 
-            foreach (char src in uncompressed) {
+            foreach (char src in Encoding.GetEncoding("iso-8859-1").GetString(Encoding.UTF8.GetBytes(uncompressed))) {
                 string name = temp + src;
 
                 if (dictionary.ContainsKey(name)) {
@@ -80,7 +80,8 @@ namespace VELNELIA.VALDEZO {
             }
 
 
-            return decompressed.ToString();
+            // The codes give back the UTF-8 bytes, which are read as text again.
+            return Encoding.UTF8.GetString(Encoding.GetEncoding("iso-8859-1").GetBytes(decompressed.ToString()));
         }
     }
 }
