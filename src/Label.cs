@@ -210,6 +210,8 @@ namespace VELNELIA.VALDEZO {
             }
 
             this.m_Label.Show(true);
+            // The cached state follows, so Update hides the label again if it is off view.
+            m_Show = true;
 
             if (mode == Mode.Main) {
                 m_Camera = Manager.main.controls.dirCamera;

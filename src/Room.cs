@@ -117,6 +117,8 @@ namespace VELNELIA.VALDEZO
             if (state)
             {
                 sizeView.Play();
+                // A polling coroutine still running from an earlier show is stopped first.
+                UCoroutine.Stop(m_SizeCor);
                 m_SizeCor = UCoroutine.Start(SizeUpdate());
             }
             else

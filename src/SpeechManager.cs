@@ -138,16 +138,18 @@ namespace VELNELIA.VALDEZO {
 		}
 
 		/// <summary>
-		/// A string that is not an integer makes int.Parse throw; the empty catch drops the command
-		/// with no event, but the log line below still runs.
+		/// A string that is not an integer makes int.Parse throw; the catch logs the exception and
+		/// drops the command, without the log line below.
 		/// </summary>
 		void Speech_ActiveRoomFloor(string roomFloor) {
             if (!enabled) return;
             try {
-                // An exception thrown by a subscriber is swallowed by the same catch.
+                // An exception thrown by a subscriber is logged by the same catch.
                 if (activeRoomFloor != null) activeRoomFloor((RoomFloor)int.Parse(roomFloor));
             }
-            catch {
+            catch (Exception e) {
+                UDebug.LogException(e);
+                return;
             }
             UDebug.LogFormat("Speech:{0}"
                             , "activeRoomFloor");

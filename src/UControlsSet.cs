@@ -119,6 +119,9 @@ namespace VELNELIA.VALDEZO {
 		}
 
 		void OnDestroy() {
+			// 非本地模式下锚点已脱离该物体，需单独销毁（方向点是它的子物体）
+			if (m_TgtTrans != null && m_TgtTrans.parent != transform)
+				Destroy(m_TgtTrans.gameObject);
 		}
 		void OnDrawGizmosSelected() {
 			Gizmos.color = Color.green;
