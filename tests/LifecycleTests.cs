@@ -196,6 +196,18 @@ namespace Tests
             }
         }
 
+        // A second Manager removes itself at its start and loads the UI and VR scenes no second time.
+        [Fact]
+        public void ASecondManagerRemovesItselfAndLoadsNoSceneAgain()
+        {
+            using (var s = new Session())
+            {
+                new GameObject("Manager2").AddComponent<Manager>();
+                s.Frames(10);
+                Assert.Equal(new[] { 1, 1, 1 }, new[] { Count<Manager>(), Count<NUI>(), Count<VELNELIA.VALDEZO.VR.VRManager>() });
+            }
+        }
+
         [Fact]
         public void SectionMessagesTurnOnTheirToggleShowTheLabelsAndPlayTheView()
         {

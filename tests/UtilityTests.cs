@@ -162,19 +162,17 @@ namespace Tests
             finally { Directory.Delete(dir, true); }
         }
 
-        // Codes 0..255 are the characters themselves, new ones count up from 256; a character above 255
-        // is not in the table and throws.
+        // Codes 0..255 are the characters themselves, new ones count up from 256; text goes in as its UTF-8
+        // bytes, so Chinese text round-trips too.
         [Fact]
-        public void LzwRoundTripsTextAndRejectsWideCharacters()
+        public void LzwRoundTripsTextWideCharactersToo()
         {
             List<int> codes = LZW.Compress("TOBEORNOTTOBEORTOBEORNOT");
             Assert.Equal(new[] { 84, 79, 66, 69, 79, 82, 78, 79, 84, 256, 258, 260, 265, 259, 261, 263 }, codes);
             Assert.Equal("TOBEORNOTTOBEORTOBEORNOT", LZW.Decompress(codes));
-            foreach (string text in new[] { "{\"name\":\"aaaaaaaaaaaaaaaa\",\"floors\":[1,2,3]}", "ÿÿÿÿÿÿ", "x" })
+            foreach (string text in new[] { "{\"name\":\"aaaaaaaaaaaaaaaa\",\"floors\":[1,2,3]}", "ÿÿÿÿÿÿ", "x", "ab中", "{\"modeFormat\":\"3室2厅\"}" })
                 Assert.Equal(text, LZW.Decompress(LZW.Compress(text)));
             Assert.Empty(LZW.Compress(""));
-            Assert.Throws<KeyNotFoundException>(() => LZW.Compress("ab中"));
-            Assert.Throws<KeyNotFoundException>(() => LZW.Compress("中"));
         }
 
         // RunOnUnity from another thread runs on the frame loop's thread at the next frame; RunAsync runs
@@ -247,6 +245,104 @@ namespace Tests
                 queue.Priority(() => Steps(log, "p", 1));
                 Assert.True(EngineLoop.RunUntil(() => !queue.isRunning, 5));
                 Assert.Equal(new[] { "q1<", "q1>", "p<", "p>", "q3<", "q3>", "q2<", "q2>" }, log);
+
+                // A queue whose loop StopAll halted starts a loop again at its next Add.
+                log.Clear();
+                queue.Add(() => Steps(log, "s", 3));
+                UCoroutine.StopAll();
+                queue.Add(q3);
+                Assert.True(EngineLoop.RunUntil(() => !queue.isRunning, 5));
+                Assert.Equal(new[] { "s<", "q3<", "q3>" }, log);
+            }
+            finally { EngineLoop.Reset(); }
+        }
+
+        // Reset makes the heading the device faces the view's straight ahead from the next read on; the tilt
+        // stays.
+        [Fact]
+        public void GyroResetRecentersTheHeading()
+        {
+            EngineLoop.Reset();
+            try
+            {
+                Gyro.Init();
+                // Upright, tilted 10 down and turned 40: the attitude that reads as the base so turned.
+                Quaternion raw = Quaternion.Euler(-90, 0, 0) * Quaternion.Euler(10, 40, 0);
+                Input.gyro.attitude = new Quaternion(raw.x, raw.y, -raw.z, -raw.w);
+                Assert.InRange(Gyro.rotation.eulerAngles.y, 39.9f, 40.1f);
+                Gyro.Reset();
+                Assert.InRange(Gyro.rotation.eulerAngles.y, 39.9f, 40.1f);
+                Assert.True(Vector3.Distance(Gyro.rotation * Vector3.forward, Quaternion.Euler(10, 0, 0) * Vector3.forward) < 1e-3f);
+            }
+            finally { EngineLoop.Reset(); }
+        }
+
+        // A step queued while a run ends (its unused assets unloading) is run by that run.
+        [Fact]
+        public void LoadingRunsAStepQueuedAsItsRunEnds()
+        {
+            EngineLoop.Reset();
+            CoroutineCallback start = Loading.loadStartEvent, end = Loading.loadEndEvent;
+            Loading.loadStartEvent = Loading.loadEndEvent = null;
+            try
+            {
+                var log = new List<string>();
+                Loading.Clear();
+                Loading.Load(() => Steps(log, "a", 0));
+                EngineLoop.Step();
+                Loading.Load(() => Steps(log, "b", 0));
+                Assert.True(EngineLoop.RunUntil(() => !Loading.isLoading, 5));
+                Assert.Equal(new[] { "a<", "a>", "b<", "b>" }, log);
+            }
+            finally { Loading.loadStartEvent = start; Loading.loadEndEvent = end; Loading.Clear(); EngineLoop.Reset(); }
+        }
+
+        // Each enabled Lightmap holds the slot of its textures, and the slot empties when its last user goes,
+        // also when an object comes back to another slot because its old one was taken meanwhile.
+        [Fact]
+        public void LightmapSlotsEmptyWhenTheirLastUserGoes()
+        {
+            EngineLoop.Reset();
+            LightmapSettings.lightmaps = new LightmapData[0];
+            try
+            {
+                Func<string, Lightmap> make = name =>
+                {
+                    var go = new GameObject(name);
+                    go.SetActive(false);
+                    var l = go.AddComponent<Lightmap>();
+                    l.far = new Texture2D(1, 1);
+                    return l;
+                };
+                Lightmap a = make("a"), b = make("b");
+                a.gameObject.SetActive(true);
+                a.gameObject.SetActive(false);
+                b.gameObject.SetActive(true);
+                a.gameObject.SetActive(true);
+                Assert.Equal(1, a.GetComponent<MeshRenderer>().lightmapIndex);
+                a.gameObject.SetActive(false);
+                b.gameObject.SetActive(false);
+                Assert.All(LightmapSettings.lightmaps, d => Assert.Null(d.lightmapFar));
+            }
+            finally { LightmapSettings.lightmaps = new LightmapData[0]; EngineLoop.Reset(); }
+        }
+
+        // A Size's two hidden label objects go when it is disabled, so enabling it again makes no more.
+        [Fact]
+        public void SizeLabelsGoWithTheSizeWhenItIsDisabled()
+        {
+            EngineLoop.Reset();
+            try
+            {
+                var size = new GameObject("Size").AddComponent<Size>();
+                string id = size.GetInstanceID().ToString();
+                Func<int> labels = () => UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith(id));
+                Assert.Equal(2, labels());
+                size.gameObject.SetActive(false);
+                size.gameObject.SetActive(true);
+                Assert.Equal(2, labels());
+                size.enabled = false;
+                Assert.Equal(0, labels());
             }
             finally { EngineLoop.Reset(); }
         }
