@@ -219,8 +219,15 @@ namespace Tests
                 viewer.Send(Body("0000003001", "999", ""));
                 Assert.True(s.WaitFor("unityLoadDone", 60));
 
-                // A camera move while a key is held goes out as a snapshot with the camera active.
+                // A key held while a UI object is selected is not a camera move, and sends nothing.
                 var ctrls = Manager.main.controls;
+                ctrls.data.angleHA = 13;
+                EventSystem.current.SetSelectedGameObject(Manager.nui.remote.ok.gameObject);
+                Input.SetKey(KeyCode.W, true);
+                s.Frames(2);
+                Input.SetKey(KeyCode.W, false);
+                EventSystem.current.SetSelectedGameObject(null);
+                // A camera move while a key is held goes out as a snapshot with the camera active.
                 ctrls.data.angleHA = 47;
                 Input.SetKey(KeyCode.W, true);
                 s.Frames(2);
