@@ -266,9 +266,13 @@ namespace Tests
             try
             {
                 Gyro.Init();
-                // Upright, tilted 10 down and turned 40: the attitude that reads as the base so turned.
-                Quaternion raw = Quaternion.Euler(-90, 0, 0) * Quaternion.Euler(10, 40, 0);
-                Input.gyro.attitude = new Quaternion(raw.x, raw.y, -raw.z, -raw.w);
+                // The attitude that reads as the base turned by a given rotation.
+                Func<Quaternion, Quaternion> attitude = turn => { Quaternion raw = Quaternion.Euler(-90, 0, 0) * turn; return new Quaternion(raw.x, raw.y, -raw.z, -raw.w); };
+                // Upright facing on is straight ahead (this read also ends a recenter that a VR exit left).
+                Input.gyro.attitude = attitude(Quaternion.identity);
+                Assert.True(Vector3.Distance(Gyro.rotation * Vector3.forward, Vector3.forward) < 1e-3f);
+                // Tilted 10 down and turned 40.
+                Input.gyro.attitude = attitude(Quaternion.Euler(10, 40, 0));
                 Assert.InRange(Gyro.rotation.eulerAngles.y, 39.9f, 40.1f);
                 Gyro.Reset();
                 Assert.InRange(Gyro.rotation.eulerAngles.y, 39.9f, 40.1f);
