@@ -307,5 +307,35 @@ namespace Tests
                 Assert.True(Manager.main.controls.gameObject.activeSelf);
             }
         }
+
+        // 4b. A floor whose download fails asks whether to try again; OK downloads it again and the detail opens.
+        [Fact]
+        public void FloorDownloadThatFailedIsDownloadedAgainOnOK()
+        {
+            var root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "valdezo-root-" + Guid.NewGuid().ToString("N"));
+            foreach (var f in System.IO.Directory.GetFiles(DataServer.SampleRoot, "*", System.IO.SearchOption.AllDirectories))
+            {
+                var to = System.IO.Path.Combine(root, System.IO.Path.GetRelativePath(DataServer.SampleRoot, f));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(to));
+                System.IO.File.Copy(f, to);
+            }
+            var bundle = System.IO.Path.Combine(root, "1001", "bundles", "RoomA");
+            var bytes = System.IO.File.ReadAllBytes(bundle);
+            System.IO.File.Delete(bundle);
+            using (var server = new DataServer(root: root))
+            using (var s = new Session())
+            {
+                LoadWithRooms(s, server);
+                Cache.Delete(Config.assetBundleFolder + "/RoomA");
+                var l = Manager.nui.landscape;
+                Tap(l.first.buttons.roomType);
+                Tap(F<Toggle>(l.second.buttons.list[0], "m_Toggle"));
+                Tap(Manager.main.roomGroup["A"].typeBox["1#"].GetComponent<UIEventListener>(), 2);
+                Assert.True(s.WaitFor("unityDisplayDialog"), "no dialog");
+                System.IO.File.WriteAllBytes(bundle, bytes);
+                s.Send("MessageReceiver DisplayDialogReturn 2");
+                Assert.True(Until(() => !Loading.isLoading && Manager.nui.currentLayer == NUI.Layer.Third), "the floor is never downloaded again");
+            }
+        }
     }
 }

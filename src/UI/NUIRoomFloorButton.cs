@@ -122,8 +122,9 @@ namespace VELNELIA.VALDEZO.UI
 
                 if (!string.IsNullOrEmpty(room.assetBundle.error))
                 {
-                    // In remote mode a failed download is retried at once with no prompt, and may
-                    // retry without end.
+                    // The failed download is dropped, so a retry downloads it again. In remote mode
+                    // it is retried at once with no prompt, and may retry without end.
+                    room.assetBundle.Unload();
                     if (Manager.startMode == StartMode.Remote)
                     {
                         redownload = true;
