@@ -308,7 +308,8 @@ namespace Tests
             }
         }
 
-        // 4b. A floor whose download fails asks whether to try again; OK downloads it again and the detail opens.
+        // 4b. A floor whose download fails asks whether to try again; OK downloads it again and the detail
+        // opens. An Unload while that question is open ends the floor's load.
         [Fact]
         public void FloorDownloadThatFailedIsDownloadedAgainOnOK()
         {
@@ -322,11 +323,13 @@ namespace Tests
             var bundle = System.IO.Path.Combine(root, "1001", "bundles", "RoomA");
             var bytes = System.IO.File.ReadAllBytes(bundle);
             System.IO.File.Delete(bundle);
+            System.IO.File.Delete(System.IO.Path.Combine(root, "1001", "bundles", "RoomB"));
             using (var server = new DataServer(root: root))
             using (var s = new Session())
             {
                 LoadWithRooms(s, server);
                 Cache.Delete(Config.assetBundleFolder + "/RoomA");
+                Cache.Delete(Config.assetBundleFolder + "/RoomB");
                 var l = Manager.nui.landscape;
                 Tap(l.first.buttons.roomType);
                 Tap(F<Toggle>(l.second.buttons.list[0], "m_Toggle"));
@@ -335,6 +338,14 @@ namespace Tests
                 System.IO.File.WriteAllBytes(bundle, bytes);
                 s.Send("MessageReceiver DisplayDialogReturn 2");
                 Assert.True(Until(() => !Loading.isLoading && Manager.nui.currentLayer == NUI.Layer.Third), "the floor is never downloaded again");
+
+                Tap(l.third.topbar.back);
+                Assert.True(Until(() => !Loading.isLoading && Manager.nui.currentLayer == NUI.Layer.Second));
+                Tap(F<Toggle>(l.second.buttons.list[1], "m_Toggle"));
+                Tap(Manager.main.roomGroup["B"].typeBox["1#"].GetComponent<UIEventListener>(), 2);
+                Assert.True(s.WaitFor("unityDisplayDialog"), "no dialog for B");
+                s.Send("MessageReceiver Unload");
+                Assert.True(s.WaitFor("unityUnloadDone"));
             }
         }
     }

@@ -98,6 +98,8 @@ namespace VELNELIA.VALDEZO.UI
                                 case DialogState.Wait:
                                     yield return new WaitForEndOfFrame();
                                     break;
+                                // An Unload that cleared the dialog (None) ends the load as Cancel does.
+                                case DialogState.None:
                                 case DialogState.Cancel:
                                     if (errorCallback != null)
                                         errorCallback();
@@ -141,7 +143,9 @@ namespace VELNELIA.VALDEZO.UI
                                 yield return new WaitForEndOfFrame();
                                 break;
                             // Only this cancel path reports onLoadComplete(false); a cancel on the
-                            // slow-download prompt does not.
+                            // slow-download prompt does not. An Unload that cleared the dialog
+                            // (None) ends the load as Cancel does.
+                            case DialogState.None:
                             case DialogState.Cancel:
                                 if (errorCallback != null)
                                     errorCallback();

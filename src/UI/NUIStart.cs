@@ -97,13 +97,14 @@ namespace VELNELIA.VALDEZO.UI {
                 } else {
                     Manager.DisplayDialog("网络错误,是否重试？", "重试", "取消");
                     bool retry = false;
-                    // Polls the dialog state each frame; any state besides Wait, Cancel or OK
-                    // loops without yielding.
+                    // Polls the dialog state each frame; an Unload that cleared the dialog (None)
+                    // counts as Cancel.
                     while(!retry) {
                         switch(Manager.dialogState) {
                             case DialogState.Wait:
                                 yield return new WaitForEndOfFrame();
                                 break;
+                            case DialogState.None:
                             case DialogState.Cancel:
                                 // Cancel puts the start button back so the user can try again
                                 // later.
