@@ -222,7 +222,7 @@ namespace Tests
         }
 
         // 3. Room-type list: one button per type of the sample's Data; choosing one plays its type
-        // view, shows its boxes and the title; back returns to layer 1.
+        // view, shows its boxes and the title; back, or a section event from the host, returns to layer 1.
         [Fact]
         public void RoomTypeListBuiltFromDataChoosesTypeAndGoesBack()
         {
@@ -253,6 +253,12 @@ namespace Tests
                 Assert.Equal(NUI.Layer.First, Manager.nui.currentLayer);
                 Assert.Equal("", Manager.activeRoomTypeName);
                 Assert.False(Manager.main.roomGroup["B"].typeBox["1#"].activeSelf);
+
+                // Opened by a tap, the list is closed by the host's section event, which turns that section on.
+                Tap(l.first.buttons.roomType);
+                s.Send("MessageReceiver Intro");
+                Assert.Equal(NUI.Layer.First, Manager.nui.currentLayer);
+                Assert.True(l.first.buttons.intro.isOn);
             }
         }
 

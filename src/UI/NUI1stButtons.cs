@@ -70,9 +70,6 @@ namespace VELNELIA.VALDEZO.UI
                 {
                     return;
                 }
-                // This is set before the click, so that later menu events know they must close the
-                // room-type view first.
-                m_IsRoomType = true;
                 roomType.onClick.Invoke();
             };
 
@@ -113,7 +110,7 @@ namespace VELNELIA.VALDEZO.UI
             {
                 Manager.main.defaultView.Play();
             }
-            // Labels are shown only in portrait.
+            // In landscape the labels stay shown; in portrait they fade out after a while.
             Manager.nui.autoFit.labelManager.Show(!m_IsLandscape);
         }
 
@@ -176,6 +173,9 @@ namespace VELNELIA.VALDEZO.UI
             Manager.main.roomType.Show(true);
             Manager.nui.autoFit.labelManager.Show(!m_IsLandscape);
             Manager.nui.currentLayer = NUI.Layer.Second;
+            // Set on every opening, a tap or the host's event, so that later menu events know they
+            // must close the room-type view first.
+            m_IsRoomType = true;
         }
     }
 }
