@@ -78,6 +78,12 @@ namespace Tests
                 Assert.True(Until(() => !room.controls.isAutoMoving && !room.box.activeSelf), "back never lands");
                 Assert.False(shell.gameObject.activeSelf);
 
+                // The flat chosen off shows its building; the building list's none hides it again.
+                Tap(F<Toggle>(l.fourth.roomList.list[2], "m_Toggle"));
+                Assert.True(shell.gameObject.activeSelf);
+                Tap(l.fourth.buildList.unactive);
+                Assert.False(shell.gameObject.activeSelf);
+
                 Tap(l.fourth.topbar.back);
                 Assert.Equal(NUI.Layer.Third, Manager.nui.currentLayer);
                 Assert.Empty(l.fourth.roomList.list);

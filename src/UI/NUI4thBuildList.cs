@@ -37,13 +37,13 @@ namespace VELNELIA.VALDEZO.UI
             {
                 if (state)
                 {
-                    // activeBuildName is cleared before it is used as a key below, so that lookup
-                    // uses an empty name; the catch absorbs a missing key.
+                    // The shown building is hidden before activeBuildName is cleared; the catch
+                    // absorbs a missing key, as when no building was chosen.
+                    try { Manager.main.outMesh.build[Manager.activeBuildName].gameObject.SetActive(false); }
+                    catch { }
                     Manager.activeBuildName = string.Empty;
                     Manager.nui.landscape.fourth.roomList.Show(false);
                     Manager.nui.landscape.fourth.roomList.unactive.isOn = true;
-                    try { Manager.main.outMesh.build[Manager.activeBuildName].gameObject.SetActive(false); }
-                    catch { }
                 }
             });
         }
