@@ -65,6 +65,7 @@ namespace Tests
                 Assert.Equal("201", Manager.activeRoomNumber);
                 Assert.False(shell.gameObject.activeSelf);
 
+                float speed = room.controls.speedDis;
                 Tap(l.fourth.func.position);
                 Assert.Equal(NUI.Layer.Fifth, Manager.nui.currentLayer);
                 Assert.True(shell.gameObject.activeSelf);
@@ -72,10 +73,13 @@ namespace Tests
                 Assert.True(Until(() => !room.controls.isAutoMoving), "the flight never ends");
                 Assert.True(Near(room.controls.transform.eulerAngles.y, 30), "yaw " + room.controls.transform.eulerAngles.y);
 
-                // A double tap on the flat's box is the fifth layer's back.
+                // A double tap on the flat's box is the fifth layer's back; one more on the way back
+                // leaves the zoom speed as it was.
                 Tap(room.box.GetComponent<UIEventListener>(), 2);
                 Assert.Equal(NUI.Layer.Fourth, Manager.nui.currentLayer);
+                Tap(room.box.GetComponent<UIEventListener>(), 2);
                 Assert.True(Until(() => !room.controls.isAutoMoving && !room.box.activeSelf), "back never lands");
+                Assert.Equal(speed, room.controls.speedDis);
                 Assert.False(shell.gameObject.activeSelf);
 
                 // The flat chosen off shows its building; the building list's none hides it again.

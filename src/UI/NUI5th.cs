@@ -41,6 +41,8 @@ namespace VELNELIA.VALDEZO.UI
 
         private void BackEvent()
         {
+            // Only the fifth layer goes back, once; a second press would divide the speed again.
+            if (Manager.nui.currentLayer != NUI.Layer.Fifth) return;
             Show(false);
 
             Room room = Manager.activeRoom;
@@ -57,8 +59,7 @@ namespace VELNELIA.VALDEZO.UI
 
                 room.controls.dirCamera.nearClipPlane = 0.01f;
             };
-            // Move speed is cut to a quarter for this return move; each back press divides it
-            // again.
+            // Undoes the fourfold zoom speed that the position flight set.
             room.controls.speedDis = room.controls.speedDis / 4;
             room.controls.MoveTo(data);
 
