@@ -235,8 +235,9 @@ namespace Tests
                 Assert.Equal(1, snap.csd.active);
                 Assert.Equal(Mathf.RoundToInt(ctrls.data.angleHA), snap.csd.angleH);
 
-                // The end-session button: the host is told, and the relay tells the viewer.
+                // The end-session button: the panel stops taking taps, the host is told, and the relay tells the viewer.
                 ExecuteEvents.Execute(Manager.nui.remote.ok.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                Assert.False(Manager.nui.remote.canvasGroup.blocksRaycasts);
                 Assert.True(s.WaitFor("unityCloseRemote", 20));
                 Assert.Equal("unityCloseRemote 0", s.activity.calls.Last(c => c.StartsWith("unityCloseRemote")));
                 while ((got = viewer.ReadText()).StartsWith("1004")) { }

@@ -164,7 +164,7 @@ namespace VELNELIA.VALDEZO.UI
         void OffRemote()
         {
             canvasGroup.alpha = 0;
-            canvasGroup.blocksRaycasts = true;
+            canvasGroup.blocksRaycasts = false;
             UDebug.Log("结束讲盘");
 
             Manager.CloseRemote();
