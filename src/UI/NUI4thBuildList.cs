@@ -56,10 +56,10 @@ namespace VELNELIA.VALDEZO.UI
         {
             try
             {
-                // Only refreshed when some building is active and selectable with at least one
-                // active room; otherwise Show does nothing. If the check throws, such as with no
-                // active room type, the refresh still runs in the catch.
-                if (Manager.activeRoomTypeData.buildList.Any(
+                // A hide always runs; a show only when some building is active and selectable
+                // with at least one active room, otherwise it does nothing. If the check throws,
+                // such as with no active room type, the refresh still runs in the catch.
+                if (!state || Manager.activeRoomTypeData.buildList.Any(
                     (b) => b.showChoose && b.active &&
                         b.units.Any(
                             (u) => u.rooms.Any(
