@@ -62,10 +62,10 @@ namespace VELNELIA.VALDEZO.UI
             yield return www.WaitComplete();
             if (string.IsNullOrEmpty(www.error))
             {
-                JsonData jd = JsonMapper.ToObject(www.text);
-                if (jd["operFlag"].ToString() == "1000")
+                try
                 {
-                    try
+                    JsonData jd = JsonMapper.ToObject(www.text);
+                    if (jd["operFlag"].ToString() == "1000")
                     {
                         tips = jd["tips"].ToString().Split(',');
                         Config.SetOption(tipsKey, jd["tips"].ToString());
@@ -73,8 +73,8 @@ namespace VELNELIA.VALDEZO.UI
                         // successfully.
                         yield break;
                     }
-                    catch { }
                 }
+                catch { }
             }
             tips = Config.GetOption(tipsKey).Split(',');
         }
