@@ -30,10 +30,21 @@ namespace VELNELIA.VALDEZO.UI {
             Manager.loadDoneEvent += WhenManagerLoadDone;
             // The remote status text is updated for every message, whether or not the label is
             // currently shown.
-            OLNectwork.remoteState += msg => remoteLabel.text = msg;
+            OLNectwork.remoteState += RemoteState;
             Manager.startLoadEvent += () => {
                 remoteLabel.gameObject.SetActive(Manager.startMode == StartMode.Remote);
             };
+        }
+
+        void RemoteState(string msg) {
+            remoteLabel.text = msg;
+        }
+
+        /// <summary>
+        /// The screen destroys itself once loading is done, while the remote status event lives on.
+        /// </summary>
+        void OnDestroy() {
+            OLNectwork.remoteState -= RemoteState;
         }
 
         void LandscapeEvent() {
