@@ -59,12 +59,12 @@ namespace VELNELIA.VALDEZO.UI
         /// </summary>
         public void Show(bool state)
         {
+            // Stops an unfinished build from an earlier call, which would otherwise keep adding
+            // buttons to the cleared list.
+            UCoroutine.Stop(m_Cor);
             ClearButtons();
             if (state)
             {
-                // Stops an unfinished build from an earlier call, which would otherwise keep
-                // adding buttons to the new list.
-                UCoroutine.Stop(m_Cor);
                 m_Cor = UCoroutine.Start(Internal_Init());
                 m_PlayTween.onFinishedEvent = () =>
                 {
