@@ -342,6 +342,35 @@ namespace Tests
             }
         }
 
+        // 9b. The start button with the server gone asks whether to retry; an Unload meanwhile ends that question.
+        [Fact]
+        public void StartScreenRetryQuestionEndsOnUnload()
+        {
+            using (var server = new DataServer())
+            using (var s = new Session())
+            {
+                if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
+                {
+                    s.Send("MessageReceiver Reset");
+                    Assert.True(s.WaitFor("unityReady"));
+                }
+                Manager.startLoadEvent += () => Config.SetOption("CanOfflineLoad", "0");
+                Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+                try
+                {
+                    s.Send(server.LoadLine().Replace("\"mobileNetworkDownload\":\"1\"", "\"mobileNetworkDownload\":\"0\""));
+                    NUIStart start = null;
+                    Assert.True(Until(() => (start = UnityEngine.Object.FindObjectOfType<NUIStart>()) != null && start.beginLoad.gameObject.activeSelf), "no start button");
+                    server.Dispose();
+                    Tap(start.beginLoad);
+                    Assert.True(Until(() => s.activity.calls.Any(c => c.Contains("网络错误"))), "no retry question");
+                    s.Send("MessageReceiver Unload");
+                    Assert.True(s.WaitFor("unityUnloadDone"));
+                }
+                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
+            }
+        }
+
         class Probe : MonoBehaviour { public int count; public float level { get; set; } public void Bump() { count++; } }
 
         // 10. Designer events: a UEventTrigger sets a field, a property and calls a method on its
