@@ -5,7 +5,7 @@ namespace VELNELIA.VALDEZO.UI
 {
     /// <summary>
     /// Creates labels by style and fades the label layer: in portrait a short tap shows it for 5 s;
-    /// in landscape it stays hidden.
+    /// in landscape it stays shown.
     /// </summary>
     public class NUILabelManager : MonoBehaviour
     {
