@@ -282,6 +282,16 @@ namespace Tests
 
         static IEnumerator Wait(Func<bool> c) { while (!c()) yield return null; }
 
+        /// <summary>A load after an earlier test's Unload waits for a Reset, so one is sent first.</summary>
+        static void ResetFirst(Session s)
+        {
+            if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
+            {
+                s.Send("MessageReceiver Reset");
+                Assert.True(s.WaitFor("unityReady"));
+            }
+        }
+
         // 9. Start screen and loading overlay: without a network the start button waits for a tap;
         // then progress shows and the screen leaves when the load is done. NUILoading's tween
         // plays before Loading's steps run and after them, and Loading waits for it.
@@ -291,11 +301,7 @@ namespace Tests
             using (var server = new DataServer())
             using (var s = new Session())
             {
-                if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
-                {
-                    s.Send("MessageReceiver Reset");
-                    Assert.True(s.WaitFor("unityReady"));
-                }
+                ResetFirst(s);
                 // A fresh install on mobile data without permission: the start button waits for a tap.
                 bool fresh = true;
                 Manager.startLoadEvent += () => { if (fresh) Config.SetOption("CanOfflineLoad", "0"); fresh = false; };
@@ -349,11 +355,7 @@ namespace Tests
             using (var server = new DataServer())
             using (var s = new Session())
             {
-                if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
-                {
-                    s.Send("MessageReceiver Reset");
-                    Assert.True(s.WaitFor("unityReady"));
-                }
+                ResetFirst(s);
                 Manager.startLoadEvent += () => Config.SetOption("CanOfflineLoad", "0");
                 Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
                 try
