@@ -222,7 +222,7 @@ namespace Tests
         }
 
         // 3. Room-type list: one button per type of the sample's Data; choosing one plays its type
-        // view, shows its boxes and the title; back returns to layer 1.
+        // view, shows its boxes and the title; back, or a section event from the host, returns to layer 1.
         [Fact]
         public void RoomTypeListBuiltFromDataChoosesTypeAndGoesBack()
         {
@@ -253,6 +253,12 @@ namespace Tests
                 Assert.Equal(NUI.Layer.First, Manager.nui.currentLayer);
                 Assert.Equal("", Manager.activeRoomTypeName);
                 Assert.False(Manager.main.roomGroup["B"].typeBox["1#"].activeSelf);
+
+                // Opened by a tap, the list is closed by the host's section event, which turns that section on.
+                Tap(l.first.buttons.roomType);
+                s.Send("MessageReceiver Intro");
+                Assert.Equal(NUI.Layer.First, Manager.nui.currentLayer);
+                Assert.True(l.first.buttons.intro.isOn);
             }
         }
 
@@ -305,6 +311,47 @@ namespace Tests
                 Assert.Equal(RoomFloor.None, Manager.activeFloor);
                 Assert.False(groupA[RoomFloor.F2].gameObject.activeSelf);
                 Assert.True(Manager.main.controls.gameObject.activeSelf);
+            }
+        }
+
+        // 4b. A floor whose download fails asks whether to try again; OK downloads it again and the detail
+        // opens. An Unload while that question is open ends the floor's load.
+        [Fact]
+        public void FloorDownloadThatFailedIsDownloadedAgainOnOK()
+        {
+            var root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "valdezo-root-" + Guid.NewGuid().ToString("N"));
+            foreach (var f in System.IO.Directory.GetFiles(DataServer.SampleRoot, "*", System.IO.SearchOption.AllDirectories))
+            {
+                var to = System.IO.Path.Combine(root, System.IO.Path.GetRelativePath(DataServer.SampleRoot, f));
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(to));
+                System.IO.File.Copy(f, to);
+            }
+            var bundle = System.IO.Path.Combine(root, "1001", "bundles", "RoomA");
+            var bytes = System.IO.File.ReadAllBytes(bundle);
+            System.IO.File.Delete(bundle);
+            System.IO.File.Delete(System.IO.Path.Combine(root, "1001", "bundles", "RoomB"));
+            using (var server = new DataServer(root: root))
+            using (var s = new Session())
+            {
+                LoadWithRooms(s, server);
+                Cache.Delete(Config.assetBundleFolder + "/RoomA");
+                Cache.Delete(Config.assetBundleFolder + "/RoomB");
+                var l = Manager.nui.landscape;
+                Tap(l.first.buttons.roomType);
+                Tap(F<Toggle>(l.second.buttons.list[0], "m_Toggle"));
+                Tap(Manager.main.roomGroup["A"].typeBox["1#"].GetComponent<UIEventListener>(), 2);
+                Assert.True(s.WaitFor("unityDisplayDialog"), "no dialog");
+                System.IO.File.WriteAllBytes(bundle, bytes);
+                s.Send("MessageReceiver DisplayDialogReturn 2");
+                Assert.True(Until(() => !Loading.isLoading && Manager.nui.currentLayer == NUI.Layer.Third), "the floor is never downloaded again");
+
+                Tap(l.third.topbar.back);
+                Assert.True(Until(() => !Loading.isLoading && Manager.nui.currentLayer == NUI.Layer.Second));
+                Tap(F<Toggle>(l.second.buttons.list[1], "m_Toggle"));
+                Tap(Manager.main.roomGroup["B"].typeBox["1#"].GetComponent<UIEventListener>(), 2);
+                Assert.True(s.WaitFor("unityDisplayDialog"), "no dialog for B");
+                s.Send("MessageReceiver Unload");
+                Assert.True(s.WaitFor("unityUnloadDone"));
             }
         }
     }

@@ -65,6 +65,7 @@ namespace Tests
                 Assert.Equal("201", Manager.activeRoomNumber);
                 Assert.False(shell.gameObject.activeSelf);
 
+                float speed = room.controls.speedDis;
                 Tap(l.fourth.func.position);
                 Assert.Equal(NUI.Layer.Fifth, Manager.nui.currentLayer);
                 Assert.True(shell.gameObject.activeSelf);
@@ -72,10 +73,19 @@ namespace Tests
                 Assert.True(Until(() => !room.controls.isAutoMoving), "the flight never ends");
                 Assert.True(Near(room.controls.transform.eulerAngles.y, 30), "yaw " + room.controls.transform.eulerAngles.y);
 
-                // A double tap on the flat's box is the fifth layer's back.
+                // A double tap on the flat's box is the fifth layer's back; one more on the way back
+                // leaves the zoom speed as it was.
                 Tap(room.box.GetComponent<UIEventListener>(), 2);
                 Assert.Equal(NUI.Layer.Fourth, Manager.nui.currentLayer);
+                Tap(room.box.GetComponent<UIEventListener>(), 2);
                 Assert.True(Until(() => !room.controls.isAutoMoving && !room.box.activeSelf), "back never lands");
+                Assert.Equal(speed, room.controls.speedDis);
+                Assert.False(shell.gameObject.activeSelf);
+
+                // The flat chosen off shows its building; the building list's none hides it again.
+                Tap(F<Toggle>(l.fourth.roomList.list[2], "m_Toggle"));
+                Assert.True(shell.gameObject.activeSelf);
+                Tap(l.fourth.buildList.unactive);
                 Assert.False(shell.gameObject.activeSelf);
 
                 Tap(l.fourth.topbar.back);
@@ -280,6 +290,16 @@ namespace Tests
 
         static IEnumerator Wait(Func<bool> c) { while (!c()) yield return null; }
 
+        /// <summary>A load after an earlier test's Unload waits for a Reset, so one is sent first.</summary>
+        static void ResetFirst(Session s)
+        {
+            if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
+            {
+                s.Send("MessageReceiver Reset");
+                Assert.True(s.WaitFor("unityReady"));
+            }
+        }
+
         // 9. Start screen and loading overlay: without a network the start button waits for a tap;
         // then progress shows and the screen leaves when the load is done. NUILoading's tween
         // plays before Loading's steps run and after them, and Loading waits for it.
@@ -289,11 +309,7 @@ namespace Tests
             using (var server = new DataServer())
             using (var s = new Session())
             {
-                if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
-                {
-                    s.Send("MessageReceiver Reset");
-                    Assert.True(s.WaitFor("unityReady"));
-                }
+                ResetFirst(s);
                 // A fresh install on mobile data without permission: the start button waits for a tap.
                 bool fresh = true;
                 Manager.startLoadEvent += () => { if (fresh) Config.SetOption("CanOfflineLoad", "0"); fresh = false; };
@@ -337,6 +353,31 @@ namespace Tests
                     Assert.InRange(Time.time - t0, 1f, 1.5f);
                     Assert.Equal(0, Target(nl.playTween).GetComponent<CanvasGroup>().alpha);
                 });
+            }
+        }
+
+        // 9b. The start button with the server gone asks whether to retry; an Unload meanwhile ends that question.
+        [Fact]
+        public void StartScreenRetryQuestionEndsOnUnload()
+        {
+            using (var server = new DataServer())
+            using (var s = new Session())
+            {
+                ResetFirst(s);
+                Manager.startLoadEvent += () => Config.SetOption("CanOfflineLoad", "0");
+                Application.internetReachability = NetworkReachability.ReachableViaCarrierDataNetwork;
+                try
+                {
+                    s.Send(server.LoadLine().Replace("\"mobileNetworkDownload\":\"1\"", "\"mobileNetworkDownload\":\"0\""));
+                    NUIStart start = null;
+                    Assert.True(Until(() => (start = UnityEngine.Object.FindObjectOfType<NUIStart>()) != null && start.beginLoad.gameObject.activeSelf), "no start button");
+                    server.Dispose();
+                    Tap(start.beginLoad);
+                    Assert.True(Until(() => s.activity.calls.Any(c => c.Contains("网络错误"))), "no retry question");
+                    s.Send("MessageReceiver Unload");
+                    Assert.True(s.WaitFor("unityUnloadDone"));
+                }
+                finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
             }
         }
 

@@ -37,13 +37,13 @@ namespace VELNELIA.VALDEZO.UI
             {
                 if (state)
                 {
-                    // activeBuildName is cleared before it is used as a key below, so that lookup
-                    // uses an empty name; the catch absorbs a missing key.
+                    // The shown building is hidden before activeBuildName is cleared; the catch
+                    // absorbs a missing key, as when no building was chosen.
+                    try { Manager.main.outMesh.build[Manager.activeBuildName].gameObject.SetActive(false); }
+                    catch { }
                     Manager.activeBuildName = string.Empty;
                     Manager.nui.landscape.fourth.roomList.Show(false);
                     Manager.nui.landscape.fourth.roomList.unactive.isOn = true;
-                    try { Manager.main.outMesh.build[Manager.activeBuildName].gameObject.SetActive(false); }
-                    catch { }
                 }
             });
         }
@@ -56,10 +56,10 @@ namespace VELNELIA.VALDEZO.UI
         {
             try
             {
-                // Only refreshed when some building is active and selectable with at least one
-                // active room; otherwise Show does nothing. If the check throws, such as with no
-                // active room type, the refresh still runs in the catch.
-                if (Manager.activeRoomTypeData.buildList.Any(
+                // A hide always runs; a show only when some building is active and selectable
+                // with at least one active room, otherwise it does nothing. If the check throws,
+                // such as with no active room type, the refresh still runs in the catch.
+                if (!state || Manager.activeRoomTypeData.buildList.Any(
                     (b) => b.showChoose && b.active &&
                         b.units.Any(
                             (u) => u.rooms.Any(

@@ -30,10 +30,21 @@ namespace VELNELIA.VALDEZO.UI {
             Manager.loadDoneEvent += WhenManagerLoadDone;
             // The remote status text is updated for every message, whether or not the label is
             // currently shown.
-            OLNectwork.remoteState += msg => remoteLabel.text = msg;
+            OLNectwork.remoteState += RemoteState;
             Manager.startLoadEvent += () => {
                 remoteLabel.gameObject.SetActive(Manager.startMode == StartMode.Remote);
             };
+        }
+
+        void RemoteState(string msg) {
+            remoteLabel.text = msg;
+        }
+
+        /// <summary>
+        /// The screen destroys itself once loading is done, while the remote status event lives on.
+        /// </summary>
+        void OnDestroy() {
+            OLNectwork.remoteState -= RemoteState;
         }
 
         void LandscapeEvent() {
@@ -97,13 +108,14 @@ namespace VELNELIA.VALDEZO.UI {
                 } else {
                     Manager.DisplayDialog("网络错误,是否重试？", "重试", "取消");
                     bool retry = false;
-                    // Polls the dialog state each frame; any state besides Wait, Cancel or OK
-                    // loops without yielding.
+                    // Polls the dialog state each frame; an Unload that cleared the dialog (None)
+                    // counts as Cancel.
                     while(!retry) {
                         switch(Manager.dialogState) {
                             case DialogState.Wait:
                                 yield return new WaitForEndOfFrame();
                                 break;
+                            case DialogState.None:
                             case DialogState.Cancel:
                                 // Cancel puts the start button back so the user can try again
                                 // later.
