@@ -85,13 +85,18 @@ namespace Tests
         }
 
         /// <summary>A load after an earlier test's Unload waits for a Reset (Manager's m_ResetDone), so one is sent first.</summary>
-        internal static void Load(Session s, DataServer server)
+        internal static void ResetFirst(Session s)
         {
             if (!(bool)typeof(Manager).GetField("m_ResetDone", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
             {
                 s.Send("MessageReceiver Reset");
                 Assert.True(s.WaitFor("unityReady"));
             }
+        }
+
+        internal static void Load(Session s, DataServer server)
+        {
+            ResetFirst(s);
             s.Send(server.LoadLine());
             Assert.True(s.WaitFor("unityLoadDone"));
         }

@@ -290,16 +290,6 @@ namespace Tests
 
         static IEnumerator Wait(Func<bool> c) { while (!c()) yield return null; }
 
-        /// <summary>A load after an earlier test's Unload waits for a Reset, so one is sent first.</summary>
-        static void ResetFirst(Session s)
-        {
-            if (!(bool)typeof(Manager).GetField("m_ResetDone", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
-            {
-                s.Send("MessageReceiver Reset");
-                Assert.True(s.WaitFor("unityReady"));
-            }
-        }
-
         // 9. Start screen and loading overlay: without a network the start button waits for a tap;
         // then progress shows and the screen leaves when the load is done. NUILoading's tween
         // plays before Loading's steps run and after them, and Loading waits for it.
