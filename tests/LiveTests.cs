@@ -484,6 +484,9 @@ namespace Tests
                     Assert.True(EngineLoop.RunUntil(() => onUnity.Count == 1, 5));
                     Assert.Equal("packet-3rd", onUnity[0]);
                 }
+                // The first peer's close is reported before the second part, so its report can't be taken for the second's.
+                Assert.True(feedback.TryTake(out var firstClose, 5000), "first close not reported");
+                Assert.Equal("10091000", firstClose);
 
                 // With no operation-room command the connect still starts receiving, a packet split
                 // across two reads is joined, and the peer's close is reported as the network broken.
