@@ -477,7 +477,7 @@ namespace VELNELIA.VALDEZO
             while (!m_UnloadDone)
                 yield return new WaitForEndOfFrame();
             instance = null;
-            var async = Application.LoadLevelAsync(0);
+            var async = Application.LoadLevelAsync(Config.startSceneIndex);
             yield return async;
             yield return new WaitForEndOfFrame();
             m_ResetDone = true;
@@ -822,9 +822,9 @@ namespace VELNELIA.VALDEZO
             Application.targetFrameRate = 30;
             // Scenes 1 and 2 are added on top of the current one in order, and the host is told
             // Ready only once both have loaded.
-            var async = Application.LoadLevelAdditiveAsync(1);
+            var async = Application.LoadLevelAdditiveAsync(Config.uiSceneIndex);
             yield return async;
-            async = Application.LoadLevelAdditiveAsync(2);
+            async = Application.LoadLevelAdditiveAsync(Config.vrSceneIndex);
             yield return async;
             yield return new WaitForEndOfFrame();
             ExternalCall.Ready();
