@@ -84,7 +84,7 @@ namespace VELNELIA.VALDEZO
 
             if (count < max)
             {
-                for (; count < 254; count++)
+                for (; count < max; count++)
                 {
                     datas.Add(new LightmapData());
                 }
