@@ -366,15 +366,15 @@ namespace VELNELIA.VALDEZO
                 if (t > 15)
                     yield return UCoroutine.Start(ExceptionMsg("连接超时，请重新尝试.", CloseRemoteState.ExceptionRemoteHangUp));
                 if (Manager.userType == UserType.PropertyConsultant)
-                    UCoroutine.Start(Internal_Send("998", "2.1"));
+                    UCoroutine.Start(Internal_Send("998", Config.currentFrameworkVersion));
                 yield return new WaitForSeconds(0.5f);
             }
 
             // Both sides compare against the fixed string "2.1". If the local frameworkVersion is
             // also not "2.1", the local side is told to upgrade; otherwise the other side is.
-            if (remoteVersion != "2.1")
+            if (remoteVersion != Config.currentFrameworkVersion)
             {
-                if ("2.1" != Manager.frameworkVersion)
+                if (Config.currentFrameworkVersion != Manager.frameworkVersion)
                     yield return UCoroutine.Start(ExceptionMsg("版本过低，请升级后重新尝试.", CloseRemoteState.ExceptionRemoteHangUp));
                 else
                     yield return UCoroutine.Start(ExceptionMsg("对方版本过低，请提醒对方升级后重新尝试.", CloseRemoteState.ExceptionRemoteHangUp));
@@ -573,7 +573,7 @@ namespace VELNELIA.VALDEZO
                         Loom.RunOnUnity(() =>
                         {
                             if (Manager.userType != UserType.PropertyConsultant)
-                                UCoroutine.Start(Internal_Send("998", "2.1"));
+                                UCoroutine.Start(Internal_Send("998", Config.currentFrameworkVersion));
                         });
                     }
                     catch
