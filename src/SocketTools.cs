@@ -41,14 +41,14 @@ namespace VELNELIA.VALDEZO
         {
             // Marshals the struct into a temporary unmanaged buffer of Marshal.SizeOf bytes and
             // copies it out; the finally frees the buffer even if marshalling throws.
-            int num = Marshal.SizeOf(structObj);
-            IntPtr intPtr = Marshal.AllocHGlobal(num);
+            int size = Marshal.SizeOf(structObj);
+            IntPtr intPtr = Marshal.AllocHGlobal(size);
             try
             {
                 Marshal.StructureToPtr(structObj, intPtr, false);
-                byte[] array = new byte[num];
-                Marshal.Copy(intPtr, array, 0, num);
-                return array;
+                byte[] bytes = new byte[size];
+                Marshal.Copy(intPtr, bytes, 0, size);
+                return bytes;
             }
             finally
             {
@@ -64,11 +64,11 @@ namespace VELNELIA.VALDEZO
             Type type = typeof(T);
             // Reads exactly Marshal.SizeOf(T) bytes from the start of the array, so the array must
             // be at least that long, and any extra bytes are ignored.
-            int num = Marshal.SizeOf(type);
-            IntPtr intPtr = Marshal.AllocHGlobal(num);
+            int size = Marshal.SizeOf(type);
+            IntPtr intPtr = Marshal.AllocHGlobal(size);
             try
             {
-                Marshal.Copy(bytes, 0, intPtr, num);
+                Marshal.Copy(bytes, 0, intPtr, size);
                 return (T)Marshal.PtrToStructure(intPtr, type);
             }
             finally
