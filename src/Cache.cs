@@ -19,10 +19,10 @@ namespace VELNELIA.VALDEZO
         static string GetPath(string str)
         {
             // Each call creates the hashed folder if it does not exist yet.
-            string str2 = m_Path + "/" + EncryptString(str);
-            if (!Directory.Exists(str2))
-                Directory.CreateDirectory(str2);
-            return str2;
+            string folder = m_Path + "/" + EncryptString(str);
+            if (!Directory.Exists(folder))
+                Directory.CreateDirectory(folder);
+            return folder;
         }
 
         static string EncryptString(string str)
@@ -122,14 +122,14 @@ namespace VELNELIA.VALDEZO
             // If the file is missing, length is 0.
             string temp = path + "/" + EncryptPath(filePath);
 
-            bool flag = File.Exists(temp);
+            bool exists = File.Exists(temp);
 
             length = 0L;
 
-            if (flag)
+            if (exists)
                 length = new FileInfo(temp).Length;
 
-            return flag;
+            return exists;
         }
 
         public static void Write(string filePath, byte[] bytes)
