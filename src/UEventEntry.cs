@@ -483,10 +483,10 @@ namespace VELNELIA.VALDEZO
 						case MemberType.Field:
 							cb = () =>
 							{
-								FieldInfo pi = this.m_Target.GetType().GetField(this.m_MemberName, BindingFlags.Instance | BindingFlags.Public);
-								if (pi != null)
+								FieldInfo fi = this.m_Target.GetType().GetField(this.m_MemberName, BindingFlags.Instance | BindingFlags.Public);
+								if (fi != null)
 								{
-									pi.SetValue(this.m_Target, this.GetValue());
+									fi.SetValue(this.m_Target, this.GetValue());
 								}
 								else
 								{
@@ -526,12 +526,12 @@ namespace VELNELIA.VALDEZO
 								}
 								if (mi != null)
 								{
-									object[] obj = null;
+									object[] args = null;
 									if (this.valueType != null)
 									{
-										obj = new object[] { this.GetValue() };
+										args = new object[] { this.GetValue() };
 									}
-									mi.Invoke(this.m_Target, obj);
+									mi.Invoke(this.m_Target, args);
 								}
 								else
 								{
