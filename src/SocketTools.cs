@@ -27,10 +27,8 @@ namespace VELNELIA.VALDEZO
         /// </summary>
         public static T BytesToClass<T>(byte[] bytes)
         {
-            T t;
-            t = default(T);
             if (bytes == null)
-                return t;
+                return default(T);
             return LitJson.JsonMapper.ToObject<T>(Encoding.UTF8.GetString(bytes));
         }
 
