@@ -287,8 +287,7 @@ namespace VELNELIA.VALDEZO
             catch (Exception ex)
             {
                 Close();
-                string errot = ex.Message;
-                state.error = errot;
+                state.error = ex.Message;
                 succeed = false;
             }
             if (succeed)
