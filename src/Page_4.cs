@@ -163,8 +163,7 @@ namespace VELNELIA.VALDEZO
                         // Clear the selection only when the button being switched off is the one
                         // recorded. When another button in the group is switched on, this one
                         // switches off too, and clearing here would wipe the new choice.
-                        bool flag = activeBuild == button.index;
-                        if (flag)
+                        if (activeBuild == button.index)
                         {
                             activeBuild = -1;
                             send();
@@ -191,8 +190,7 @@ namespace VELNELIA.VALDEZO
                     }
                     else
                     {
-                        bool flag = activeRoom == button.index;
-                        if (flag)
+                        if (activeRoom == button.index)
                         {
                             activeRoom = -1;
                             send();
