@@ -9,9 +9,7 @@ namespace VELNELIA.VALDEZO {
         public static Quaternion rotation
         {
             get {
-                Quaternion ret = Quaternion.identity;
-
-                ret = GyroAndroid.GetQuaternionUpdate();
+                Quaternion ret = GyroAndroid.GetQuaternionUpdate();
                 // The raw sensor rotation is taken relative to the base orientation, so the base
                 // maps to identity.
                 ret = Quaternion.Inverse(m_InitialRotation) * ret;
