@@ -477,8 +477,7 @@ namespace VELNELIA.VALDEZO
             while (!m_UnloadDone)
                 yield return new WaitForEndOfFrame();
             instance = null;
-            var async = Application.LoadLevelAsync(Config.startSceneIndex);
-            yield return async;
+            yield return Application.LoadLevelAsync(Config.startSceneIndex);
             yield return new WaitForEndOfFrame();
             m_ResetDone = true;
         }
@@ -787,8 +786,7 @@ namespace VELNELIA.VALDEZO
             DLManager.UnloadAll();
             // Unused assets are released only after Data, Loading and DLManager have dropped their
             // references, otherwise those assets would still be held.
-            var async = Resources.UnloadUnusedAssets();
-            yield return async;
+            yield return Resources.UnloadUnusedAssets();
             yield return new WaitForEndOfFrame();
             // Setting this flag is what lets a waiting Reset or Load continue; the host is told
             // afterward.
@@ -822,10 +820,8 @@ namespace VELNELIA.VALDEZO
             Application.targetFrameRate = 30;
             // Scenes 1 and 2 are added on top of the current one in order, and the host is told
             // Ready only once both have loaded.
-            var async = Application.LoadLevelAdditiveAsync(Config.uiSceneIndex);
-            yield return async;
-            async = Application.LoadLevelAdditiveAsync(Config.vrSceneIndex);
-            yield return async;
+            yield return Application.LoadLevelAdditiveAsync(Config.uiSceneIndex);
+            yield return Application.LoadLevelAdditiveAsync(Config.vrSceneIndex);
             yield return new WaitForEndOfFrame();
             ExternalCall.Ready();
         }
