@@ -92,9 +92,7 @@ namespace VELNELIA.VALDEZO
                 goto run;
             }
 
-            AsyncOperation ao = Resources.UnloadUnusedAssets();
-
-            yield return ao;
+            yield return Resources.UnloadUnusedAssets();
 
             if (m_List.Count > 0)
             {

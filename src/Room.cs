@@ -221,8 +221,7 @@ namespace VELNELIA.VALDEZO
             m_LightMeshInfo.Unload();
             m_SizeObjectInfo.Unload();
             m_OtherMeshInfo.Unload();
-            AsyncOperation async = Resources.UnloadUnusedAssets();
-            yield return async;
+            yield return Resources.UnloadUnusedAssets();
             m_IsDone = false;
         }
 
