@@ -265,7 +265,7 @@ namespace VELNELIA.VALDEZO {
                         if (Manager.startMode != StartMode.Remote) {
                             // Full size up to 400 units away, then shrinks as 400/z. For example,
                             // z = 800 gives 0.5.
-                            this.m_Label.rectTransform.localScale = Vector3.one * 400 / Mathf.Max(viewPos.z, 400); ;
+                            this.m_Label.rectTransform.localScale = Vector3.one * 400 / Mathf.Max(viewPos.z, 400);
                         }
                         break;
                     case Style.Icon:
