@@ -247,26 +247,26 @@ namespace VELNELIA.VALDEZO.Live
             {
                 tcpEndPoint = (IPEndPoint)this.mSocket.RemoteEndPoint;
             }
-            Socket mSocket = result.AsyncState as Socket;
-            if (mSocket == null)
+            Socket socket = result.AsyncState as Socket;
+            if (socket == null)
             {
                 return;
 
             }
-            if (this.mSocket != null && mSocket == this.mSocket)
+            if (this.mSocket != null && socket == this.mSocket)
             {
                 bool isSucceed = true;
                 try
                 {
-                    mSocket.EndConnect(result);
+                    socket.EndConnect(result);
                 }
                 catch (Exception e)
                 {
-                    if (mSocket == this.mSocket)
+                    if (socket == this.mSocket)
                     {
                         this.mSocket = null;
                     }
-                    mSocket.Close();
+                    socket.Close();
                     UDebug.LogError(printHead + e.Message + ":OnConnectResult->EndConnect");
                     isSucceed = false;
                 }
