@@ -27,10 +27,8 @@ namespace VELNELIA.VALDEZO
         /// </summary>
         public static T BytesToClass<T>(byte[] bytes)
         {
-            T t;
-            t = default(T);
             if (bytes == null)
-                return t;
+                return default(T);
             return LitJson.JsonMapper.ToObject<T>(Encoding.UTF8.GetString(bytes));
         }
 
@@ -41,14 +39,14 @@ namespace VELNELIA.VALDEZO
         {
             // Marshals the struct into a temporary unmanaged buffer of Marshal.SizeOf bytes and
             // copies it out; the finally frees the buffer even if marshalling throws.
-            int num = Marshal.SizeOf(structObj);
-            IntPtr intPtr = Marshal.AllocHGlobal(num);
+            int size = Marshal.SizeOf(structObj);
+            IntPtr intPtr = Marshal.AllocHGlobal(size);
             try
             {
                 Marshal.StructureToPtr(structObj, intPtr, false);
-                byte[] array = new byte[num];
-                Marshal.Copy(intPtr, array, 0, num);
-                return array;
+                byte[] bytes = new byte[size];
+                Marshal.Copy(intPtr, bytes, 0, size);
+                return bytes;
             }
             finally
             {
@@ -64,11 +62,11 @@ namespace VELNELIA.VALDEZO
             Type type = typeof(T);
             // Reads exactly Marshal.SizeOf(T) bytes from the start of the array, so the array must
             // be at least that long, and any extra bytes are ignored.
-            int num = Marshal.SizeOf(type);
-            IntPtr intPtr = Marshal.AllocHGlobal(num);
+            int size = Marshal.SizeOf(type);
+            IntPtr intPtr = Marshal.AllocHGlobal(size);
             try
             {
-                Marshal.Copy(bytes, 0, intPtr, num);
+                Marshal.Copy(bytes, 0, intPtr, size);
                 return (T)Marshal.PtrToStructure(intPtr, type);
             }
             finally
