@@ -100,7 +100,7 @@ namespace VELNELIA.VALDEZO.Internal
 #if !UNITY_WEBGL
                 // 多点触摸, pc上面的操作等同于影射手机多点触摸
                 if (Input.touchCount == 2)
-                    data.angleVA -= Input.GetTouch(1).deltaPosition.y * (180.0f / (float)Screen.height) * speed * 4f;
+                    data.angleVA -= Input.GetTouch(1).deltaPosition.y * (180.0f / Screen.height) * speed * 4f;
                 else if (Input.GetKey("down"))
                     data.angleVA -= speed;
                 else if (Input.GetKey("up"))
@@ -112,7 +112,7 @@ namespace VELNELIA.VALDEZO.Internal
                     if (Input.GetMouseButtonDown(0))
                         lastMPY = cmpy;
 
-                    data.angleVA -= (cmpy - lastMPY) * speed * (180f / (float)Screen.height);
+                    data.angleVA -= (cmpy - lastMPY) * speed * (180f / Screen.height);
                     lastMPY = cmpy;
                 }
                 else
@@ -129,7 +129,7 @@ namespace VELNELIA.VALDEZO.Internal
                 {
                     // 模仿多点触摸
                     if (Input.touchCount > 0)
-                        data.angleVA -= Input.GetTouch(0).deltaPosition.y * speed * (180.0f / (float)Screen.height) * 4f;
+                        data.angleVA -= Input.GetTouch(0).deltaPosition.y * speed * (180.0f / Screen.height) * 4f;
                     else
 #endif
                     if (Input.GetKey(KeyCode.S))
@@ -144,7 +144,7 @@ namespace VELNELIA.VALDEZO.Internal
                         if (Input.GetMouseButtonDown(0))
                             lastMPY = cmpy;
 
-                        data.angleVA -= (cmpy - lastMPY) * speed * (180f / (float)Screen.height);
+                        data.angleVA -= (cmpy - lastMPY) * speed * (180f / Screen.height);
                         lastMPY = cmpy;
                     }
                 }
@@ -262,7 +262,7 @@ namespace VELNELIA.VALDEZO.Internal
             {
                 // 多点触摸, pc上面的操作等同于影射手机多点触摸
                 if (Input.touchCount > 0)
-                    data.angleHA += Input.GetTouch(0).deltaPosition.x * (360.0f / (float)Screen.width) * speed * 4f;
+                    data.angleHA += Input.GetTouch(0).deltaPosition.x * (360.0f / Screen.width) * speed * 4f;
                 else
 #endif
                 if (Input.GetKey(KeyCode.D) || Input.GetKey(KeyCode.RightArrow))
@@ -277,7 +277,7 @@ namespace VELNELIA.VALDEZO.Internal
                     if (Input.GetMouseButtonDown(0))
                         lastMPX = cmpx;
 
-                    data.angleHA += (cmpx - lastMPX) * (360f / (float)Screen.width) * speed;
+                    data.angleHA += (cmpx - lastMPX) * (360f / Screen.width) * speed;
                     lastMPX = cmpx;
                 }
             }
