@@ -202,8 +202,7 @@ namespace VELNELIA.VALDEZO.Internal
                 if (Input.GetMouseButtonDown(2))
                     lastMP = curMp;
 
-                Vector3 tempDeltaPos = curMp - lastMP;
-                Vector3 deltaPos = tempDeltaPos * speed * 0.1f;
+                Vector3 deltaPos = (curMp - lastMP) * speed * 0.1f;
                 data.tgtPos -= transform.rotation * new Vector3(deltaPos.x, 0, deltaPos.y);
                 lastMP = curMp;
             }
