@@ -217,9 +217,9 @@ namespace VELNELIA.VALDEZO.Internal
             else if (Input.GetKey(KeyCode.D))
                 data.tgtPos += transform.rotation * Vector3.right * 0.3f;
 
-            Vector3 tempVec3 = data.tgtPos - firstPos;
-            tempVec3 = Vector3.ClampMagnitude(tempVec3, data.tgtCtrlRadius);
-            data.tgtPos = tempVec3 + firstPos;
+            Vector3 offset = data.tgtPos - firstPos;
+            offset = Vector3.ClampMagnitude(offset, data.tgtCtrlRadius);
+            data.tgtPos = offset + firstPos;
         }
 
         public void Updates(Transform transform, UControlsData data)
