@@ -23,9 +23,9 @@ namespace VELNELIA
 			private const string canOfflineLoadKey = "CanOfflineLoad";
 			private const string fileinfoKey = "Fileinfo";
 			private const string roomTypeDataKey = "RoomTypeData";
-			private static AssetBundle m_DataAssetBundle = new AssetBundle("Data");
-			private static AssetBundle m_MainAssetBundle = new AssetBundle("Main");
-			private static DLAssetBundleManifest m_ManifestAssetBundle = new DLAssetBundleManifest("Android", true);
+			private static AssetBundle m_DataAssetBundle = new AssetBundle(Config.dataName);
+			private static AssetBundle m_MainAssetBundle = new AssetBundle(Config.mainName);
+			private static DLAssetBundleManifest m_ManifestAssetBundle = new DLAssetBundleManifest(Config.manifestName, true);
 			public static Dictionary<string, string> fileInfo { get; private set; }
 			public static string version { get; private set; }
 			public static bool canOfflineLoad { get; private set; }
@@ -42,9 +42,9 @@ namespace VELNELIA
 				m_DataAssetBundle.Unload ();
 				m_MainAssetBundle.Unload ();
 				m_ManifestAssetBundle.Unload ();
-				m_DataAssetBundle = new AssetBundle("Data");
-				m_MainAssetBundle = new AssetBundle("Main");
-				m_ManifestAssetBundle = new DLAssetBundleManifest("Android", true);
+				m_DataAssetBundle = new AssetBundle(Config.dataName);
+				m_MainAssetBundle = new AssetBundle(Config.mainName);
+				m_ManifestAssetBundle = new DLAssetBundleManifest(Config.manifestName, true);
 				
 				fileInfo = new Dictionary<string, string>();
 				isDone = false;
@@ -199,7 +199,7 @@ namespace VELNELIA
 					WWWForm form = new WWWForm ();
 					form.AddField ("projectId", Manager.projectID);
 					form.AddField ("director", director);
-					UWWW www = new UWWW (Config.url + "unity3d/loadFileInfo.action", form);
+					UWWW www = new UWWW (Config.url + Config.loadFileInfoURL, form);
 					Debug.Log ("开始获取3D文件信息");
 					while (www.isDone == false) {
 						progress = 0.01f * www.progress;
@@ -239,7 +239,7 @@ namespace VELNELIA
 				while (true) {
 					WWWForm form = new WWWForm ();
 					form.AddField ("projectId", id);
-					www = new UWWW (Config.url + "unity3d/loadModeInfo.action", form);
+					www = new UWWW (Config.url + Config.loadRoomTypeDataURL, form);
 					Debug.Log ("开始下载户型数据");
 					// Outside remote mode the main bundle's progress runs beside this, so progress
 					// only rises here.
@@ -271,7 +271,7 @@ namespace VELNELIA
 				while (true) {
 					WWWForm form = new WWWForm ();
 					form.AddField ("projectId", id);
-					www = new UWWW (Config.url + "unity3d/loadRoomInfo.action", form);
+					www = new UWWW (Config.url + Config.loadRoomDataURL, form);
 					Debug.Log ("开始下载房间数据");
 					while (www.isDone == false) {
 						yield return new WaitForEndOfFrame ();
@@ -332,7 +332,7 @@ namespace VELNELIA
 					form.AddField("projectId", Manager.projectID);
 					string osName = "1";
 					form.AddField("osName", osName);
-					UWWW www = new UWWW(Config.url + "unity3d/getVersion.action", form);
+					UWWW www = new UWWW(Config.url + Config.getVersionURL, form);
 					Debug.Log("获取版本信息");
 					yield return www.WaitComplete();
 					if(string.IsNullOrEmpty(www.error))
@@ -366,7 +366,7 @@ namespace VELNELIA
 				// until a full load succeeds again.
 				if(version != configVersion || version == "0")
 				{
-					Cache.Clear("AssetBundles");
+					Cache.Clear(Config.assetBundleFolder);
 					canOfflineLoad = false;
 				}
 				Config.SetOption(canOfflineLoadKey, canOfflineLoad ? "1" : "0");
