@@ -27,7 +27,7 @@ namespace VELNELIA
 			[SerializeField]
             GameObjectBundleData m_OtherMeshInfo = new GameObjectBundleData();
 			[SerializeField]
-			AssetBundle m_AssetBundle = new AssetBundle("OutMesh", true);
+			AssetBundle m_AssetBundle = new AssetBundle(Config.outMeshName, true);
             [SerializeField]
             private UDictionaryBuild m_Build = new UDictionaryBuild();
             /// <summary>
