@@ -414,7 +414,7 @@ namespace VELNELIA
 				Texture2D tex = null;
 				// Images are cached by name alone, so two textures with the same name share one
 				// cache entry.
-				string cachePath = "Image/" + texture.name;
+				string cachePath = Config.imageFolder + "/" + texture.name;
 				if (Cache.Exists(cachePath))
 				{
 					m_Progress.SetActive(false);
@@ -433,7 +433,7 @@ namespace VELNELIA
 					form.AddField("downloadType", (int)texture.type);
 					form.AddField("mediaType", (int)texture.mediaType);
 					form.AddField ("fileName", texture.name);
-					UWWW www = new UWWW(Config.url + "common/download.action", form);
+					UWWW www = new UWWW(Config.url + Config.downloadURL, form);
 					while (www.isDone == false) {
 						m_ProgressText.text = Mathf.RoundToInt (www.progress * 100).ToString () + "%";
 						m_ProgressBar.value = www.progress;
