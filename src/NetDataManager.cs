@@ -148,8 +148,7 @@ namespace VELNELIA
 				yield return UCoroutine.Start (m_MainAssetBundle.Load());
 				// The Main scene is loaded additively, so Manager.main is expected to be set by
 				// the frame after it loads.
-				AsyncOperation op = Application.LoadLevelAdditiveAsync("Main");
-				yield return op;
+				yield return Application.LoadLevelAdditiveAsync("Main");
 				yield return new WaitForEndOfFrame();
 				if(Manager.main != null)
 				{
