@@ -118,8 +118,7 @@ namespace VELNELIA
                 {
                     bi.Unload();
                 });
-                AsyncOperation op = Resources.UnloadUnusedAssets();
-                yield return op;
+                yield return Resources.UnloadUnusedAssets();
                 m_IsDone = false;
             }
 
