@@ -248,8 +248,7 @@ namespace VELNELIA
                         UControls.canCtrl = m_LastControlsCanCtrl;
 					}
 					// Example: fingers moving 100 pixels apart in a frame add 0.1 to the scale.
-					float scale = (distance - m_LastDis) * 0.001f;
-					m_Scale += scale;
+					m_Scale += (distance - m_LastDis) * 0.001f;
 					m_LastDis = distance;
 				}
 				else
@@ -386,8 +385,7 @@ namespace VELNELIA
 				// Frees the shown texture, no longer referenced, before the viewer object is destroyed
 				// (the image may be gone already, like the fade's objects above).
 				if (m_Image != null) m_Image.texture = null;
-				AsyncOperation op = Resources.UnloadUnusedAssets();
-				yield return op;
+				yield return Resources.UnloadUnusedAssets();
                 try
                 {
                     DestroyImmediate(gameObject);
@@ -421,8 +419,7 @@ namespace VELNELIA
 					// LoadImage resizes the 2x2 placeholder to the decoded image size.
 					tex = new Texture2D(2, 2);
 					tex.LoadImage(Cache.Read(cachePath));
-                    AsyncOperation op = Resources.UnloadUnusedAssets();
-                    yield return op;
+                    yield return Resources.UnloadUnusedAssets();
 					yield return new WaitForEndOfFrame();
 				}
 				else
