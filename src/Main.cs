@@ -115,9 +115,9 @@ namespace VELNELIA
                 {
                     this.m_Room.ToList().ForEach(r =>
                     {
-                        var r2 = new RoomGroup();
-                        r2[RoomFloor.F1] = r.value;
-                        this.m_RoomGroup.Add(r.key, r2);
+                        var group = new RoomGroup();
+                        group[RoomFloor.F1] = r.value;
+                        this.m_RoomGroup.Add(r.key, group);
                     });
                 }
                 // For each group, the first room's private m_TypeView and m_TypeBox are read by
@@ -127,9 +127,9 @@ namespace VELNELIA
                 {
                     try
                     {
-                        Room room1 = rg.value.First().value;
-                        var tView = (UControlsSet)room1.GetType().FindField("m_TypeView").GetValue(room1);
-                        var tBox = (UDictionaryGameObject)room1.GetType().FindField("m_TypeBox").GetValue(room1);
+                        Room firstRoom = rg.value.First().value;
+                        var tView = (UControlsSet)firstRoom.GetType().FindField("m_TypeView").GetValue(firstRoom);
+                        var tBox = (UDictionaryGameObject)firstRoom.GetType().FindField("m_TypeBox").GetValue(firstRoom);
                         if (tView != null && rg.value.typeView == null)
                         {
                             rg.value.GetType().FindField("m_TypeView").SetValue(rg.value, tView);
@@ -149,12 +149,12 @@ namespace VELNELIA
                             var mr = kvp.value.GetComponent<MeshRenderer>();
                             if (mr != null)
                             {
-                                var lMaterial = new System.Collections.Generic.List<Material>();
+                                var materials = new System.Collections.Generic.List<Material>();
                                 for (int i = 0, count = mr.materials.Length; i < count; i++)
                                 {
-                                    lMaterial.Add(Manager.settings.boxMaterial);
+                                    materials.Add(Manager.settings.boxMaterial);
                                 }
-                                mr.materials = lMaterial.ToArray();
+                                mr.materials = materials.ToArray();
                             }
                         });
                     }
@@ -184,8 +184,8 @@ namespace VELNELIA
                 this.m_Controls.dirCamera.cullingMask = (int)Manager.settings.mainCameraLayer;
                 // Lets EventSystem pointer events hit colliders on the room-type box layers seen
                 // by this camera.
-                var prEventCursor = this.m_Controls.dirCamera.gameObject.AddComponent<PhysicsRaycaster>();
-                prEventCursor.eventMask = Manager.settings.roomTypeBoxLayerMask;
+                var raycaster = this.m_Controls.dirCamera.gameObject.AddComponent<PhysicsRaycaster>();
+                raycaster.eventMask = Manager.settings.roomTypeBoxLayerMask;
 
                 this.intro.Init();
                 this.supports.Init();
