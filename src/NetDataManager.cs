@@ -52,8 +52,8 @@ namespace VELNELIA
 				// The option is "1" only after a full successful load, so a fresh install cannot
 				// fall back to offline data.
 				canOfflineLoad = Config.GetOption(canOfflineLoadKey) == "1";
-				yield return UCoroutine.Start (CheckVersionAndInternal(id));
-				// DLManager needs the version resolved by CheckVersionAndInternal, so this must
+				yield return UCoroutine.Start (CheckVersionAndInternet(id));
+				// DLManager needs the version resolved by CheckVersionAndInternet, so this must
 				// follow that coroutine.
 				DLManager.Init(version);
 				yield return new WaitForEndOfFrame();
@@ -224,7 +224,7 @@ namespace VELNELIA
 						yield break;
 					}
 					Debug.Log ("获取3D文件信息完成：" + www.text);
-					// Saved so CheckVersionAndInternal can restore the list when the server cannot
+					// Saved so CheckVersionAndInternet can restore the list when the server cannot
 					// be reached.
 					Config.SetOption (fileinfoKey, JsonMapper.ToJson (fileInfo));
 				}
@@ -294,7 +294,7 @@ namespace VELNELIA
 				yield return UCoroutine.Start (Data.SetNetRoomData(roomData));
 			}
 
-            static IEnumerator CheckVersionAndInternal(string id)
+            static IEnumerator CheckVersionAndInternet(string id)
 			{
                 string configVersion = Config.GetOption(versionKey);
 				version = configVersion;
