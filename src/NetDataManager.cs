@@ -209,8 +209,8 @@ namespace VELNELIA
 						fileInfo = new Dictionary<string, string>();
 						jd = JsonMapper.ToObject (www.text) ["data"];
 						for (int i = 0, count = jd.Count; i < count; ++i) {
-							JsonData newJD = jd [i];
-							fileInfo.Add (newJD ["name"].ToString (), newJD ["size"].ToString ());
+							JsonData file = jd [i];
+							fileInfo.Add (file ["name"].ToString (), file ["size"].ToString ());
 						}
 					} else {
 						Debug.Log ("获取3D文件信息出错：" + www.error);
