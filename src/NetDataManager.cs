@@ -23,9 +23,9 @@ namespace VELNELIA
 			private const string canOfflineLoadKey = "CanOfflineLoad";
 			private const string fileinfoKey = "Fileinfo";
 			private const string roomTypeDataKey = "RoomTypeData";
-			private static AssetBundle m_DataAssetBundle = new AssetBundle("Data");
-			private static AssetBundle m_MainAssetBundle = new AssetBundle("Main");
-			private static DLAssetBundleManifest m_ManifestAssetBundle = new DLAssetBundleManifest("Android", true);
+			private static AssetBundle m_DataAssetBundle = new AssetBundle(Config.dataName);
+			private static AssetBundle m_MainAssetBundle = new AssetBundle(Config.mainName);
+			private static DLAssetBundleManifest m_ManifestAssetBundle = new DLAssetBundleManifest(Config.manifestName, true);
 			public static Dictionary<string, string> fileInfo { get; private set; }
 			public static string version { get; private set; }
 			public static bool canOfflineLoad { get; private set; }
@@ -42,9 +42,9 @@ namespace VELNELIA
 				m_DataAssetBundle.Unload ();
 				m_MainAssetBundle.Unload ();
 				m_ManifestAssetBundle.Unload ();
-				m_DataAssetBundle = new AssetBundle("Data");
-				m_MainAssetBundle = new AssetBundle("Main");
-				m_ManifestAssetBundle = new DLAssetBundleManifest("Android", true);
+				m_DataAssetBundle = new AssetBundle(Config.dataName);
+				m_MainAssetBundle = new AssetBundle(Config.mainName);
+				m_ManifestAssetBundle = new DLAssetBundleManifest(Config.manifestName, true);
 				
 				fileInfo = new Dictionary<string, string>();
 				isDone = false;
@@ -52,8 +52,8 @@ namespace VELNELIA
 				// The option is "1" only after a full successful load, so a fresh install cannot
 				// fall back to offline data.
 				canOfflineLoad = Config.GetOption(canOfflineLoadKey) == "1";
-				yield return UCoroutine.Start (CheckVersionAndInternal(id));
-				// DLManager needs the version resolved by CheckVersionAndInternal, so this must
+				yield return UCoroutine.Start (CheckVersionAndInternet(id));
+				// DLManager needs the version resolved by CheckVersionAndInternet, so this must
 				// follow that coroutine.
 				DLManager.Init(version);
 				yield return new WaitForEndOfFrame();
@@ -148,8 +148,7 @@ namespace VELNELIA
 				yield return UCoroutine.Start (m_MainAssetBundle.Load());
 				// The Main scene is loaded additively, so Manager.main is expected to be set by
 				// the frame after it loads.
-				AsyncOperation op = Application.LoadLevelAdditiveAsync("Main");
-				yield return op;
+				yield return Application.LoadLevelAdditiveAsync("Main");
 				yield return new WaitForEndOfFrame();
 				if(Manager.main != null)
 				{
@@ -199,7 +198,7 @@ namespace VELNELIA
 					WWWForm form = new WWWForm ();
 					form.AddField ("projectId", Manager.projectID);
 					form.AddField ("director", director);
-					UWWW www = new UWWW (Config.url + "unity3d/loadFileInfo.action", form);
+					UWWW www = new UWWW (Config.url + Config.loadFileInfoURL, form);
 					Debug.Log ("开始获取3D文件信息");
 					while (www.isDone == false) {
 						progress = 0.01f * www.progress;
@@ -210,8 +209,8 @@ namespace VELNELIA
 						fileInfo = new Dictionary<string, string>();
 						jd = JsonMapper.ToObject (www.text) ["data"];
 						for (int i = 0, count = jd.Count; i < count; ++i) {
-							JsonData newJD = jd [i];
-							fileInfo.Add (newJD ["name"].ToString (), newJD ["size"].ToString ());
+							JsonData file = jd [i];
+							fileInfo.Add (file ["name"].ToString (), file ["size"].ToString ());
 						}
 					} else {
 						Debug.Log ("获取3D文件信息出错：" + www.error);
@@ -225,7 +224,7 @@ namespace VELNELIA
 						yield break;
 					}
 					Debug.Log ("获取3D文件信息完成：" + www.text);
-					// Saved so CheckVersionAndInternal can restore the list when the server cannot
+					// Saved so CheckVersionAndInternet can restore the list when the server cannot
 					// be reached.
 					Config.SetOption (fileinfoKey, JsonMapper.ToJson (fileInfo));
 				}
@@ -239,7 +238,7 @@ namespace VELNELIA
 				while (true) {
 					WWWForm form = new WWWForm ();
 					form.AddField ("projectId", id);
-					www = new UWWW (Config.url + "unity3d/loadModeInfo.action", form);
+					www = new UWWW (Config.url + Config.loadRoomTypeDataURL, form);
 					Debug.Log ("开始下载户型数据");
 					// Outside remote mode the main bundle's progress runs beside this, so progress
 					// only rises here.
@@ -271,7 +270,7 @@ namespace VELNELIA
 				while (true) {
 					WWWForm form = new WWWForm ();
 					form.AddField ("projectId", id);
-					www = new UWWW (Config.url + "unity3d/loadRoomInfo.action", form);
+					www = new UWWW (Config.url + Config.loadRoomDataURL, form);
 					Debug.Log ("开始下载房间数据");
 					while (www.isDone == false) {
 						yield return new WaitForEndOfFrame ();
@@ -295,7 +294,7 @@ namespace VELNELIA
 				yield return UCoroutine.Start (Data.SetNetRoomData(roomData));
 			}
 
-            static IEnumerator CheckVersionAndInternal(string id)
+            static IEnumerator CheckVersionAndInternet(string id)
 			{
                 string configVersion = Config.GetOption(versionKey);
 				version = configVersion;
@@ -332,7 +331,7 @@ namespace VELNELIA
 					form.AddField("projectId", Manager.projectID);
 					string osName = "1";
 					form.AddField("osName", osName);
-					UWWW www = new UWWW(Config.url + "unity3d/getVersion.action", form);
+					UWWW www = new UWWW(Config.url + Config.getVersionURL, form);
 					Debug.Log("获取版本信息");
 					yield return www.WaitComplete();
 					if(string.IsNullOrEmpty(www.error))
@@ -366,7 +365,7 @@ namespace VELNELIA
 				// until a full load succeeds again.
 				if(version != configVersion || version == "0")
 				{
-					Cache.Clear("AssetBundles");
+					Cache.Clear(Config.assetBundleFolder);
 					canOfflineLoad = false;
 				}
 				Config.SetOption(canOfflineLoadKey, canOfflineLoad ? "1" : "0");
