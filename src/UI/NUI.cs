@@ -58,7 +58,7 @@ namespace VELNELIA.VALDEZO.UI
         /// </summary>
         IEnumerator GetTips()
         {
-            UWWW www = new UWWW(Config.url + "common/getTips.action");
+            UWWW www = new UWWW(Config.url + Config.getTips);
             yield return www.WaitComplete();
             if (string.IsNullOrEmpty(www.error))
             {

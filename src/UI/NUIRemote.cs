@@ -71,7 +71,7 @@ namespace VELNELIA.VALDEZO.UI
 
             form.AddField("userId", Manager.remoteUserID);
 
-            UWWW www = new UWWW(Config.url + "user/personHome.action", form);
+            UWWW www = new UWWW(Config.url + Config.userInfoURL, form);
 
             yield return www.WaitComplete();
 

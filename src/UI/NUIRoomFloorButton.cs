@@ -202,7 +202,7 @@ namespace VELNELIA.VALDEZO.UI
             form.AddField("userId", Manager.userID);
             form.AddField("type", "2");
 
-            UWWW www = new UWWW(Config.url + "unity3d/addScanCount.action", form);
+            UWWW www = new UWWW(Config.url + Config.addScanCountURL, form);
 
             yield return www.WaitComplete();
 
