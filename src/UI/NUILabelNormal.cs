@@ -149,7 +149,7 @@ namespace VELNELIA.VALDEZO.UI
         /// </summary>
         public NUILabel Clone(Label label)
         {
-            GameObject obj = Instantiate(gameObject) as GameObject;
+            GameObject obj = Instantiate(gameObject);
             obj.name = label.text;
             RectTransform rt = obj.GetComponent<RectTransform>();
 

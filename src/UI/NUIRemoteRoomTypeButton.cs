@@ -31,7 +31,7 @@ namespace VELNELIA.VALDEZO.UI
         /// </summary>
         public NUIRemoteRoomTypeButton Clone(NUIRoomTypeButton rtb)
         {
-            NUIRemoteRoomTypeButton rtb2 = Instantiate(this) as NUIRemoteRoomTypeButton;
+            NUIRemoteRoomTypeButton rtb2 = Instantiate(this);
 
             rtb2.isOn = false;
             rtb2.m_Text.text = rtb.data.name;
