@@ -31,19 +31,19 @@ namespace VELNELIA.VALDEZO.UI
         /// </summary>
         public NUIRemoteRoomTypeButton Clone(NUIRoomTypeButton rtb)
         {
-            NUIRemoteRoomTypeButton rtb2 = Instantiate(this);
+            NUIRemoteRoomTypeButton clone = Instantiate(this);
 
-            rtb2.isOn = false;
-            rtb2.m_Text.text = rtb.data.name;
-            rtb2.m_LayoutElement.minWidth = rtb2.m_Text.preferredWidth + 100;
+            clone.isOn = false;
+            clone.m_Text.text = rtb.data.name;
+            clone.m_LayoutElement.minWidth = clone.m_Text.preferredWidth + 100;
             // The separator line shows only on the last button.
-            rtb2.m_Line.SetActive(rtb.isLast);
-            rtb2.gameObject.SetActive(true);
-            rtb2.m_RectTransform.SetParent(m_RectTransform.parent);
-            rtb2.m_RectTransform.localScale = Vector3.one;
-            rtb2.gameObject.name = rtb.name;
+            clone.m_Line.SetActive(rtb.isLast);
+            clone.gameObject.SetActive(true);
+            clone.m_RectTransform.SetParent(m_RectTransform.parent);
+            clone.m_RectTransform.localScale = Vector3.one;
+            clone.gameObject.name = rtb.name;
 
-            return rtb2;
+            return clone;
         }
     }
 }
