@@ -75,20 +75,20 @@ namespace VELNELIA.VALDEZO.UI {
         /// is not reused as a button.
         /// </summary>
         public NUIRoomTypeButton Clone(RoomTypeData roomTypeData, bool showLine, int index) {
-            var type = Instantiate(this);
-            type.index = index;
+            var clone = Instantiate(this);
+            clone.index = index;
             // isLast takes the showLine argument, so both always hold the same value.
-            type.isLast = showLine;
-            type.m_Text.text = roomTypeData.name;
+            clone.isLast = showLine;
+            clone.m_Text.text = roomTypeData.name;
             // Minimum width is the label's preferred width plus 100 of padding, e.g. text 80 wide
             // gives 180.
-            type.m_LayoutElement.minWidth = type.m_Text.preferredWidth + 100.0f;
-            type.data = roomTypeData;
-            type.m_Line.SetActive(showLine);
-            type.gameObject.SetActive(true);
-            type.m_RectTransform.SetParent(m_RectTransform.parent);
-            type.m_RectTransform.localScale = Vector3.one;
-            type.gameObject.name = roomTypeData.name;
+            clone.m_LayoutElement.minWidth = clone.m_Text.preferredWidth + 100.0f;
+            clone.data = roomTypeData;
+            clone.m_Line.SetActive(showLine);
+            clone.gameObject.SetActive(true);
+            clone.m_RectTransform.SetParent(m_RectTransform.parent);
+            clone.m_RectTransform.localScale = Vector3.one;
+            clone.gameObject.name = roomTypeData.name;
             // Only boxes whose build data is active are collected; null entries are skipped and
             // any exception for one box is swallowed so the rest still register.
             Manager.main.roomGroup[roomTypeData.name].typeBox.ToList().ForEach(kvp=> {
@@ -114,13 +114,13 @@ namespace VELNELIA.VALDEZO.UI {
                                 };
                             }
 
-                            type.m_TypeBoxs.Add(kvp.value);
+                            clone.m_TypeBoxs.Add(kvp.value);
                         }
                     }
                 } catch { }
             });
 
-            return type;
+            return clone;
         }
     }
 }
