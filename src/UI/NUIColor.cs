@@ -12,7 +12,7 @@ namespace VELNELIA.VALDEZO.UI
     {
         private void Awake()
         {
-            Graphic graphic1 = GetComponent<Graphic>();
+            Graphic graphic = GetComponent<Graphic>();
             Color color = Color.blue;
             try
             {
@@ -20,7 +20,7 @@ namespace VELNELIA.VALDEZO.UI
             }
             catch { }
 
-            graphic1.color = new Color(color.r, color.g, color.b, graphic1.color.a);
+            graphic.color = new Color(color.r, color.g, color.b, graphic.color.a);
         }
     }
 }
