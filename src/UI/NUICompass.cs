@@ -70,11 +70,11 @@ namespace VELNELIA.VALDEZO.UI
             {
                 x = 35;
             }
-            float gg = 90 - x;
+            float tilt = 90 - x;
           // Smooth damping over about 0.3 s stops the tilt from jumping.
-          gg = Mathf.SmoothDamp(m_RectTransform.localEulerAngles.x, gg, ref xVelocity, smooth);   
+          tilt = Mathf.SmoothDamp(m_RectTransform.localEulerAngles.x, tilt, ref xVelocity, smooth);   
             Vector3 localEulerAngles = m_RectTransform.localEulerAngles;
-            localEulerAngles.x = gg;
+            localEulerAngles.x = tilt;
             m_RectTransform.localEulerAngles = localEulerAngles;
         }
     }
