@@ -82,9 +82,9 @@ namespace VELNELIA.VALDEZO.UI
         {
             // Submit has no release event to pair with, so the press tween chains a second tween
             // back to the hover position when it finishes.
-            UITweenPosition span = UITweenPosition.Begin(tweenTarget.gameObject, duration, pressed + mPos);
-            span.method = UITweener.Method.EaseInOut;
-            span.onFinishedEvent += delegate
+            UITweenPosition tween = UITweenPosition.Begin(tweenTarget.gameObject, duration, pressed + mPos);
+            tween.method = UITweener.Method.EaseInOut;
+            tween.onFinishedEvent += delegate
             {
                 UITweenPosition.Begin(tweenTarget.gameObject, duration, hover + mPos).method = UITweener.Method.EaseInOut;
             };
