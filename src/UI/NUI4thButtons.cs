@@ -23,7 +23,6 @@ namespace VELNELIA.VALDEZO.UI
         public List<NUIRoomTriggerButton> list = new List<NUIRoomTriggerButton>();
         public UnityEngine.UI.Toggle unactive;
         Coroutine m_Cor;
-        static Action<NUIRoomTriggerButton> js;
 
         void Awake()
         {
