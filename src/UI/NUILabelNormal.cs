@@ -149,9 +149,9 @@ namespace VELNELIA.VALDEZO.UI
         /// </summary>
         public NUILabel Clone(Label label)
         {
-            GameObject obj = Instantiate(gameObject);
-            obj.name = label.text;
-            RectTransform rt = obj.GetComponent<RectTransform>();
+            GameObject go = Instantiate(gameObject);
+            go.name = label.text;
+            RectTransform rt = go.GetComponent<RectTransform>();
 
             rt.CopyFrom(gameObject.GetComponent<RectTransform>());
 
@@ -159,29 +159,29 @@ namespace VELNELIA.VALDEZO.UI
             {
                 if (label.space == Label.Space.Screen)
                 {
-                    obj.transform.SetParent(Manager.nui.autoFit.labelManager.mainLabelScreen);
+                    go.transform.SetParent(Manager.nui.autoFit.labelManager.mainLabelScreen);
                 }
                 else
                 {
-                    obj.transform.SetParent(Manager.nui.autoFit.labelManager.mainLabelWord);
+                    go.transform.SetParent(Manager.nui.autoFit.labelManager.mainLabelWord);
                 }
             }
             else
             {
                 if (label.space == Label.Space.Screen)
                 {
-                    obj.transform.SetParent(Manager.nui.autoFit.labelManager.roomLabelScreen);
+                    go.transform.SetParent(Manager.nui.autoFit.labelManager.roomLabelScreen);
                 }
                 else
                 {
-                    obj.transform.SetParent(Manager.nui.autoFit.labelManager.roomLabelWord);
+                    go.transform.SetParent(Manager.nui.autoFit.labelManager.roomLabelWord);
                 }
             }
 
             // Reparenting can change the scale, so it is reset to one.
             rt.localScale = Vector3.one;
 
-            NUILabelNormal nml = obj.GetComponent<NUILabelNormal>();
+            NUILabelNormal nml = go.GetComponent<NUILabelNormal>();
 
             nml.m_UpUI.Init(label);
             nml.m_DownUI.Init(label);
