@@ -60,7 +60,7 @@ namespace VELNELIA.VALDEZO.VR
 				{
 					// Created at the origin and parented with its world position kept, then moved
 					// onto the source label's world position.
-					GameObject obj = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity) as GameObject;
+					GameObject obj = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity);
 					obj.GetComponent<RectTransform>().SetParent(transParent);
 					obj.name = label.name;
 					obj.transform.position = label.transform.position;
@@ -80,7 +80,7 @@ namespace VELNELIA.VALDEZO.VR
 				}
 				case Label.Style.Build:
 				{
-					GameObject obj2 = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity) as GameObject;
+					GameObject obj2 = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity);
 					obj2.GetComponent<RectTransform>().SetParent(transParent);
 					obj2.name = label.name;
 					obj2.transform.position = label.transform.position;
@@ -96,7 +96,7 @@ namespace VELNELIA.VALDEZO.VR
 				}
 				case Label.Style.Icon:
 				{
-					GameObject obj3 = Object.Instantiate(prefabLabelIcon, Vector3.zero, Quaternion.identity) as GameObject;
+					GameObject obj3 = Object.Instantiate(prefabLabelIcon, Vector3.zero, Quaternion.identity);
 					obj3.GetComponent<RectTransform>().SetParent(transParent);
 					obj3.name = label.name;
 					obj3.transform.position = label.transform.position;
@@ -120,7 +120,7 @@ namespace VELNELIA.VALDEZO.VR
 				{
 				case LabelStyle.Normal:
 				{
-					GameObject obj4 = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity) as GameObject;
+					GameObject obj4 = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity);
 					obj4.GetComponent<RectTransform>().SetParent(transParent);
 					obj4.name = label3D.name;
 					obj4.transform.position = label3D.transform.position;
@@ -136,7 +136,7 @@ namespace VELNELIA.VALDEZO.VR
 				}
 				case LabelStyle.BuildNumber:
 				{
-					GameObject obj5 = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity) as GameObject;
+					GameObject obj5 = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity);
 					obj5.GetComponent<RectTransform>().SetParent(transParent);
 					obj5.name = label3D.name;
 					obj5.transform.position = label3D.transform.position;

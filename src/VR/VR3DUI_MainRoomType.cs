@@ -36,7 +36,7 @@ namespace VELNELIA.VALDEZO.VR
 
         private void OnCreateButtonEvent(VELNELIA.VALDEZO.UI.NUIRoomTypeButton btn)
         {
-            GameObject temp = Instantiate(prefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject temp = Instantiate(prefab, Vector3.zero, Quaternion.identity);
             RectTransform tempRect = temp.GetComponent<RectTransform>();
             // Clones go under the template's parent so the grid layout places them.
             tempRect.SetParent(prefab.transform.parent);
