@@ -60,11 +60,11 @@ namespace VELNELIA.VALDEZO.VR
 				{
 					// Created at the origin and parented with its world position kept, then moved
 					// onto the source label's world position.
-					GameObject obj = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity);
-					obj.GetComponent<RectTransform>().SetParent(transParent);
-					obj.name = label.name;
-					obj.transform.position = label.transform.position;
-					VR3DLabelNormal component2 = obj.GetComponent<VR3DLabelNormal>();
+					GameObject go = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity);
+					go.GetComponent<RectTransform>().SetParent(transParent);
+					go.name = label.name;
+					go.transform.position = label.transform.position;
+					VR3DLabelNormal vrLabel = go.GetComponent<VR3DLabelNormal>();
 					text = label.text;
 					// A null or empty label text falls back to the object name, so every label
 					// shows something.
@@ -72,42 +72,42 @@ namespace VELNELIA.VALDEZO.VR
 					{
 						text = label.name;
 					}
-					component2.Init(text);
+					vrLabel.Init(text);
 					// Activation comes last, so the label's OnEnable sees its final parent and
 					// position.
-					obj.SetActive(true);
+					go.SetActive(true);
 					break;
 				}
 				case Label.Style.Build:
 				{
-					GameObject obj2 = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity);
-					obj2.GetComponent<RectTransform>().SetParent(transParent);
-					obj2.name = label.name;
-					obj2.transform.position = label.transform.position;
-					VR3DLabelBuild component3 = obj2.GetComponent<VR3DLabelBuild>();
+					GameObject go = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity);
+					go.GetComponent<RectTransform>().SetParent(transParent);
+					go.name = label.name;
+					go.transform.position = label.transform.position;
+					VR3DLabelBuild vrLabel = go.GetComponent<VR3DLabelBuild>();
 					text = label.text;
 					if (string.IsNullOrEmpty(text))
 					{
 						text = label.name;
 					}
-					component3.Init(text);
-					obj2.SetActive(true);
+					vrLabel.Init(text);
+					go.SetActive(true);
 					break;
 				}
 				case Label.Style.Icon:
 				{
-					GameObject obj3 = Object.Instantiate(prefabLabelIcon, Vector3.zero, Quaternion.identity);
-					obj3.GetComponent<RectTransform>().SetParent(transParent);
-					obj3.name = label.name;
-					obj3.transform.position = label.transform.position;
-					VR3DLabelIcon component = obj3.GetComponent<VR3DLabelIcon>();
+					GameObject go = Object.Instantiate(prefabLabelIcon, Vector3.zero, Quaternion.identity);
+					go.GetComponent<RectTransform>().SetParent(transParent);
+					go.name = label.name;
+					go.transform.position = label.transform.position;
+					VR3DLabelIcon vrLabel = go.GetComponent<VR3DLabelIcon>();
 					text = label.text;
 					if (string.IsNullOrEmpty(text))
 					{
 						text = label.name;
 					}
-					component.Init(text, label.icon);
-					obj3.SetActive(true);
+					vrLabel.Init(text, label.icon);
+					go.SetActive(true);
 					break;
 				}
 				}
@@ -120,34 +120,34 @@ namespace VELNELIA.VALDEZO.VR
 				{
 				case LabelStyle.Normal:
 				{
-					GameObject obj4 = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity);
-					obj4.GetComponent<RectTransform>().SetParent(transParent);
-					obj4.name = label3D.name;
-					obj4.transform.position = label3D.transform.position;
-					VR3DLabelNormal component = obj4.GetComponent<VR3DLabelNormal>();
+					GameObject go = Object.Instantiate(prefabLabelNormal, Vector3.zero, Quaternion.identity);
+					go.GetComponent<RectTransform>().SetParent(transParent);
+					go.name = label3D.name;
+					go.transform.position = label3D.transform.position;
+					VR3DLabelNormal vrLabel = go.GetComponent<VR3DLabelNormal>();
 					text = label3D.text;
 					if (string.IsNullOrEmpty(text))
 					{
 						text = label3D.name;
 					}
-					component.Init(text);
-					obj4.SetActive(true);
+					vrLabel.Init(text);
+					go.SetActive(true);
 					break;
 				}
 				case LabelStyle.BuildNumber:
 				{
-					GameObject obj5 = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity);
-					obj5.GetComponent<RectTransform>().SetParent(transParent);
-					obj5.name = label3D.name;
-					obj5.transform.position = label3D.transform.position;
-					VR3DLabelBuild component = obj5.GetComponent<VR3DLabelBuild>();
+					GameObject go = Object.Instantiate(prefabLabelBuildNum, Vector3.zero, Quaternion.identity);
+					go.GetComponent<RectTransform>().SetParent(transParent);
+					go.name = label3D.name;
+					go.transform.position = label3D.transform.position;
+					VR3DLabelBuild vrLabel = go.GetComponent<VR3DLabelBuild>();
 					text = label3D.text;
 					if (string.IsNullOrEmpty(text))
 					{
 						text = label3D.name;
 					}
-					component.Init(text);
-					obj5.SetActive(true);
+					vrLabel.Init(text);
+					go.SetActive(true);
 					break;
 				}
 				}
