@@ -87,24 +87,24 @@ namespace VELNELIA.VALDEZO.VR
 
 		private void UpdateEyeDistance()
 		{
-			Transform transform = leftEye.transform;
-			Transform transform2 = rightEye.transform;
-			transform.localPosition = Vector3.right * (0f - eyeDistance);
-			transform2.localPosition = Vector3.right * eyeDistance;
+			Transform leftTrans = leftEye.transform;
+			Transform rightTrans = rightEye.transform;
+			leftTrans.localPosition = Vector3.right * (0f - eyeDistance);
+			rightTrans.localPosition = Vector3.right * eyeDistance;
 		}
 
 		private void UpdateFocalDistance()
 		{
-			Transform transform = base.transform;
-			Transform transform2 = leftEye.transform;
-			Transform transform3 = rightEye.transform;
-			Vector3 position = transform.position + transform.rotation * Vector3.forward * focalDistance;
+			Transform headTrans = base.transform;
+			Transform leftTrans = leftEye.transform;
+			Transform rightTrans = rightEye.transform;
+			Vector3 focalPoint = headTrans.position + headTrans.rotation * Vector3.forward * focalDistance;
 			// Each eye looks at the shared focal point, and then its roll is zeroed so both eyes
 			// stay level.
-			transform2.rotation = Quaternion.LookRotation(position - transform2.position);
-			transform2.localEulerAngles = new Vector3(transform2.localEulerAngles.x, transform2.localEulerAngles.y, 0f);
-			transform3.rotation = Quaternion.LookRotation(position - transform3.position);
-			transform3.localEulerAngles = new Vector3(transform3.localEulerAngles.x, transform3.localEulerAngles.y, 0f);
+			leftTrans.rotation = Quaternion.LookRotation(focalPoint - leftTrans.position);
+			leftTrans.localEulerAngles = new Vector3(leftTrans.localEulerAngles.x, leftTrans.localEulerAngles.y, 0f);
+			rightTrans.rotation = Quaternion.LookRotation(focalPoint - rightTrans.position);
+			rightTrans.localEulerAngles = new Vector3(rightTrans.localEulerAngles.x, rightTrans.localEulerAngles.y, 0f);
 		}
 
 		/// <summary>
@@ -112,12 +112,12 @@ namespace VELNELIA.VALDEZO.VR
 		/// </summary>
 		private void OnDrawGizmosSelected()
 		{
-			Transform transform = base.transform;
-			Vector3 vector = transform.position + transform.rotation * Vector3.forward * focalDistance;
+			Transform headTrans = base.transform;
+			Vector3 focalPoint = headTrans.position + headTrans.rotation * Vector3.forward * focalDistance;
 			Gizmos.color = Color.green;
-			Gizmos.DrawLine(transform.position, vector);
+			Gizmos.DrawLine(headTrans.position, focalPoint);
 			Gizmos.color = Color.white;
-			Gizmos.DrawIcon(vector, "Prefab Icon", false);
+			Gizmos.DrawIcon(focalPoint, "Prefab Icon", false);
 		}
 	}
 }
