@@ -89,7 +89,7 @@ namespace VELNELIA.VALDEZO.VR
 		{
 			Transform leftTrans = leftEye.transform;
 			Transform rightTrans = rightEye.transform;
-			leftTrans.localPosition = Vector3.right * (0f - eyeDistance);
+			leftTrans.localPosition = Vector3.right * -eyeDistance;
 			rightTrans.localPosition = Vector3.right * eyeDistance;
 		}
 
