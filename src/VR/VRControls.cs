@@ -76,9 +76,9 @@ namespace VELNELIA.VALDEZO.VR
 			// Does nothing for the first 0.1 s after a level loads.
 			if (Time.timeSinceLevelLoad > 0.1f)
 			{
-				Quaternion quaternion = Gyro.rotation;
-				Vector3 eulerAngles = quaternion.eulerAngles;
-				headUI.transform.localRotation = quaternion;
+				Quaternion rotation = Gyro.rotation;
+				Vector3 eulerAngles = rotation.eulerAngles;
+				headUI.transform.localRotation = rotation;
 				if (ifClampValue)
 				{
 					// Euler X runs from 0 to 360, so looking above the horizon gives values near
@@ -86,8 +86,8 @@ namespace VELNELIA.VALDEZO.VR
 					// outside.
 					if (eulerAngles.x < clampMinValue_X || eulerAngles.x > clampMaxValue_X)
 					{
-						m_HeadTrans.localRotation = quaternion;
-						head3DLabel.transform.localRotation = quaternion;
+						m_HeadTrans.localRotation = rotation;
+						head3DLabel.transform.localRotation = rotation;
 						// Out of range, the heads still turn freely. The orbit position uses pitch
 						// fixed at the minimum and the yaw saved on the first out-of-range frame,
 						// so the position holds still until pitch returns.
@@ -101,27 +101,27 @@ namespace VELNELIA.VALDEZO.VR
 						{
 							savedStandingPos_Y = tempV3.y;
 						}
-						quaternion = Quaternion.Euler(tempV3);
+						rotation = Quaternion.Euler(tempV3);
 						isStandingGround = true;
 					}
 					else
 					{
 						isStandingGround = false;
 						tempV3 = eulerAngles;
-						quaternion = Quaternion.Euler(tempV3);
-						m_HeadTrans.localRotation = quaternion;
-						head3DLabel.transform.localRotation = quaternion;
+						rotation = Quaternion.Euler(tempV3);
+						m_HeadTrans.localRotation = rotation;
+						head3DLabel.transform.localRotation = rotation;
 					}
 				}
 				else
 				{
-					m_HeadTrans.localRotation = quaternion;
-					head3DLabel.transform.localRotation = quaternion;
+					m_HeadTrans.localRotation = rotation;
+					head3DLabel.transform.localRotation = rotation;
 				}
 				// Places the head distance units behind the pivot along its view, so distance 100
 				// with no rotation puts it at z = -100.
-				m_HeadTrans.localPosition = quaternion * Vector3.forward * distance * -1f;
-				head3DLabel.transform.localPosition = quaternion * Vector3.forward * distance * -1f;
+				m_HeadTrans.localPosition = rotation * Vector3.forward * distance * -1f;
+				head3DLabel.transform.localPosition = rotation * Vector3.forward * distance * -1f;
 			}
 		}
 
