@@ -185,18 +185,18 @@ namespace VELNELIA.VALDEZO.VR
             }
             else
             {
-                SizeCamera sizeCamera = vrPlayer.vrHeadModel.leftEye.gameObject.GetComponent<SizeCamera>();
-                if (sizeCamera != null)
+                SizeCamera leftSizeCamera = vrPlayer.vrHeadModel.leftEye.gameObject.GetComponent<SizeCamera>();
+                if (leftSizeCamera != null)
                 {
                     // DestroyImmediate removes the component at once, so a SizeCamera never stays
                     // on for the rest of the frame after the view switches.
-                    DestroyImmediate(sizeCamera);
+                    DestroyImmediate(leftSizeCamera);
                 }
 
-                SizeCamera sizeCamera2 = vrPlayer.vrHeadModel.rightEye.gameObject.GetComponent<SizeCamera>();
-                if (sizeCamera2 != null)
+                SizeCamera rightSizeCamera = vrPlayer.vrHeadModel.rightEye.gameObject.GetComponent<SizeCamera>();
+                if (rightSizeCamera != null)
                 {
-                    DestroyImmediate(sizeCamera2);
+                    DestroyImmediate(rightSizeCamera);
                 }
             }
         }
@@ -367,11 +367,11 @@ namespace VELNELIA.VALDEZO.VR
             Vector3 v3_Pos = activeRoom.overLookView.data.tgtPos;
             // 此处设置Player目标角度为朝前
             Vector3 v3_Angle = new Vector3(0, activeRoom.overLookView.data.angleHA, 0);
-            float f = activeRoom.overLookView.data.distance;
+            float f_Dis = activeRoom.overLookView.data.distance;
 
             if (ifUseFly)
             {
-                UCoroutine.Start(CoroutineToRoomOverlook(v3_Pos, v3_Angle, f));
+                UCoroutine.Start(CoroutineToRoomOverlook(v3_Pos, v3_Angle, f_Dis));
             }
             else
             {
@@ -385,7 +385,7 @@ namespace VELNELIA.VALDEZO.VR
 
                 vrPlayer.gameObject.transform.position = v3_Pos;
                 vrPlayer.gameObject.transform.eulerAngles = v3_Angle;
-                vrPlayer.vrControl.distance = f;
+                vrPlayer.vrControl.distance = f_Dis;
             }
 
             vrPlayer.vr3DUIMainMenuTrigger.Show();
@@ -457,8 +457,8 @@ namespace VELNELIA.VALDEZO.VR
             // view is used.
             mV3Pos.y = vrPlayer.standingHeight;
             Vector3 mV3Angle = new Vector3(0, Manager.main.defaultView.data.angleHA, 0);
-            float mFloat = Manager.main.defaultView.data.distance;
-            UCoroutine.Start(vrPlayer.CoroutineBeginFly(mV3Pos, mV3Angle, mFloat));
+            float mDistance = Manager.main.defaultView.data.distance;
+            UCoroutine.Start(vrPlayer.CoroutineBeginFly(mV3Pos, mV3Angle, mDistance));
 
             // 激活头盔头顶的Label
             vrPlayer.vrControl.head3DLabel.gameObject.SetActive(true);
@@ -556,10 +556,10 @@ namespace VELNELIA.VALDEZO.VR
                 Vector3 mV3Pos = tempSet.data.tgtPos;
                 mV3Pos.y = vrPlayer.standingHeight;
                 Vector3 mV3Angle = new Vector3(0, tempSet.data.angleHA, 0);
-                float mFloat = tempSet.data.distance;
+                float mDistance = tempSet.data.distance;
                 // Flying from the saved pose makes the move start from exactly where the player
                 // stood when this was called.
-                UCoroutine.Start(vrPlayer.CoroutineBeginFly(v3_PosOld, v3_AngleOld, f_DisOld, mV3Pos, mV3Angle, mFloat));
+                UCoroutine.Start(vrPlayer.CoroutineBeginFly(v3_PosOld, v3_AngleOld, f_DisOld, mV3Pos, mV3Angle, mDistance));
             }
             else
             {
