@@ -57,7 +57,6 @@ namespace VELNELIA.VALDEZO.VR
         IEnumerator CoroutineHideByFadeAlpha()
         {
             float factor = 0.0f;
-            factor = 0.0f;
             while (factor != 1.0f)
             {
                 factor += Time.deltaTime / 1.0f;
