@@ -45,8 +45,7 @@ namespace VELNELIA.VALDEZO.VR
 
 		private void AdapeterSizeByCamera()
 		{
-			Vector3 vectorCenter;
-			vectorCenter = new Vector3();
+			Vector3 vectorCenter = new Vector3();
 			// The centre is chosen by the parent's name, so the category containers must keep
 			// exactly these names; any other parent uses the world origin.
 			if (transform.parent.name == "Suppprts")

@@ -43,8 +43,7 @@ namespace VELNELIA.VALDEZO.VR
 
 		private void AdapeterSizeByCamera()
 		{
-			Vector3 vectorCenter;
-			vectorCenter = new Vector3();
+			Vector3 vectorCenter = new Vector3();
 			if (transform.parent.name == "Suppprts")
 			{
 				vectorCenter = Manager.main.supports.view.data.tgtPos;
