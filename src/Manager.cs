@@ -757,7 +757,6 @@ namespace VELNELIA.VALDEZO
             userID = string.Empty;
             projectName = string.Empty;
             projectID = string.Empty;
-            isDone = false;
             locationMap = string.Empty;
             mobileNetworkDownload = false;
             userType = UserType.Visitor;
