@@ -158,7 +158,6 @@ namespace VELNELIA.VALDEZO.VR
         {
             ctrlSets = null;
             Room activeRoom = Manager.activeRoom;
-            ctrlSets = null;
             ctrlSets = activeRoom.triggers;
         }
 
