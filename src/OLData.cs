@@ -325,22 +325,22 @@ namespace VELNELIA.VALDEZO
 			if (p.location != location)
 			{
 				location = p.location;
-				ui.buttons.location.isOn = location == 1 ? true : false;
+				ui.buttons.location.isOn = location == 1;
 			}
 			if (p.intro != intro)
 			{
 				intro = p.intro;
-				ui.buttons.intro.isOn = intro == 1 ? true : false;
+				ui.buttons.intro.isOn = intro == 1;
 			}
 			if (p.supports != supports)
 			{
 				supports = p.supports;
-				ui.buttons.supports.isOn = supports == 1 ? true : false;
+				ui.buttons.supports.isOn = supports == 1;
 			}
 			if (p.roads != roads)
 			{
 				roads = p.roads;
-				ui.buttons.roads.isOn = roads == 1 ? true : false;
+				ui.buttons.roads.isOn = roads == 1;
 			}
 		}
 

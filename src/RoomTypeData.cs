@@ -54,7 +54,7 @@ namespace VELNELIA.VALDEZO {
 
             string id = jsonData["modeId"].ToString();
             string fileName = jsonData["fileName"].ToString();
-            bool haveWeb3D = jsonData["mode3dFlag"].ToString() == "1" ? true : false;
+            bool haveWeb3D = jsonData["mode3dFlag"].ToString() == "1";
 
             // 楼层
             try {
